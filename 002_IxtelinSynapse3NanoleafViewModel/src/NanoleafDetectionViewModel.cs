@@ -161,7 +161,7 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
                 case NanoleafStatus.Disconnected:
                     ResetDone();
                     break;
-                case NanoleafStatus.Paired:
+                case NanoleafStatus.PAIRED:
                     // Paired means the controller now waits for the user to confirm on the device,
                     // which the one-minute countdown tracks.
                     SetTimer();

@@ -72,6 +72,52 @@ namespace Contract.NanoleafLib
         /// </summary>
         [System.Runtime.Serialization.EnumMember()]
         LAST = INVALID_FW_VERSION,
+        /// <summary>
+        /// Statuses of the controller's lifecycle (NanoleafStatusChanged) and of the UI
+        /// (NanoleafStatusChangedSR), each with a value of its own from 100 on.
+        /// </summary>
+        [System.Runtime.Serialization.EnumMember()]
+        NoStatus = 100,
+        [System.Runtime.Serialization.EnumMember()]
+        Created,
+        [System.Runtime.Serialization.EnumMember()]
+        PIN_CHANGED,
+        [System.Runtime.Serialization.EnumMember()]
+        Busy,
+        [System.Runtime.Serialization.EnumMember()]
+        Off,
+        [System.Runtime.Serialization.EnumMember()]
+        On,
+        [System.Runtime.Serialization.EnumMember()]
+        Unpaired,
+        [System.Runtime.Serialization.EnumMember()]
+        Deleted,
+        [System.Runtime.Serialization.EnumMember()]
+        NotPairing,
+        [System.Runtime.Serialization.EnumMember()]
+        Connected,
+        [System.Runtime.Serialization.EnumMember()]
+        ConnectError,
+        [System.Runtime.Serialization.EnumMember()]
+        Disconnected,
+        [System.Runtime.Serialization.EnumMember()]
+        PairSuccess,
+        [System.Runtime.Serialization.EnumMember()]
+        Pairing,
+        [System.Runtime.Serialization.EnumMember()]
+        ResetDone,
+        [System.Runtime.Serialization.EnumMember()]
+        PairFailed,
+        [System.Runtime.Serialization.EnumMember()]
+        ResetError,
+        [System.Runtime.Serialization.EnumMember()]
+        Incompatible,
+        [System.Runtime.Serialization.EnumMember()]
+        ControllerLimited,
+        [System.Runtime.Serialization.EnumMember()]
+        ChromaCustomNotOn,
+        [System.Runtime.Serialization.EnumMember()]
+        ChromaCustomOn,
     }
 
     /// <summary>

@@ -98,7 +98,7 @@ namespace NanoleafLib.Common
 
                 // With no detection object the result defaults to true, and DiscoverControllers is
                 // then skipped by its own null-conditional.
-                bool bSuccess = _nanoDetection?.GetController(out Controller controller) ?? true;
+                bool bSuccess = _nanoDetection?.GetController(out Contract.NanoleafLib.Controller controller) ?? true;
                 if (bSuccess)
                 {
                     _nanoDetection?.DiscoverControllers();
@@ -169,7 +169,7 @@ namespace NanoleafLib.Common
                         // Passes the controller file path to the SDK before the device is added or
                         // refreshed.
                         string filePath = string.Empty;
-                        bool bSuccess = _nanoDetection.GetControllerFilePath(ref filePath);
+                        bool bSuccess = _nanoDetection.GetControllerFilePath(out filePath);
                         if (bSuccess)
                         {
                             if (_chromaSDK?.SetNanoleafPath(filePath) == false)
@@ -198,7 +198,7 @@ namespace NanoleafLib.Common
                         }
                         break;
                     }
-                case NanoleafStatus.Paired:
+                case NanoleafStatus.PAIRED:
                 case NanoleafStatus.PIN_CHANGED:
                     {
                         // On pairing or PIN change, removal comes before adding, so the device is
@@ -336,7 +336,7 @@ namespace NanoleafLib.Common
         /// </summary>
         public List<Panel> GetPanels()
         {
-            bool bSuccess = _nanoDetection.GetController(out Controller controller);
+            bool bSuccess = _nanoDetection.GetController(out Contract.NanoleafLib.Controller controller);
             if (bSuccess && controller != null)
                 return controller.Panels;
             return new List<Panel>();
@@ -566,7 +566,7 @@ namespace NanoleafLib.Common
                 {
                     string filePath = "";
                     // With no detection object the lookup counts as failed, so no file is touched.
-                    bool bSuccess = _nanoDetection?.GetControllerFilePath(ref filePath) ?? false;
+                    bool bSuccess = _nanoDetection?.GetControllerFilePath(out filePath) ?? false;
                     if (bSuccess)
                     {
                         if (System.IO.File.Exists(filePath))

@@ -1,9 +1,9 @@
 namespace NanoleafLib.Configurator
 {
     using System.Linq;
-    using Common.DeviceCallbacks;
-    using Common.Internal;
-    using Common.MappingsLib;
+    using global::Common.DeviceCallbacks;
+    using global::Common.Internal;
+    using global::Common.MappingsLib;
     using Contract.Feature.Mode;
     using Contract.LedBrightnessLib;
     using Contract.MappingsLib;

@@ -1,9 +1,9 @@
 namespace NanoleafLib.Configurator
 {
     using System.Collections.Generic;
-    using Common.Configurator;
-    using Common.DeviceDetection;
-    using Common.Internal;
+    using global::Common.Configurator;
+    using global::Common.DeviceDetection;
+    using global::Common.Internal;
 
     /// <summary>
     /// Configurator for the Canvas; its features come from the feature list, and commands run

@@ -1,7 +1,7 @@
 namespace NanoleafLib.Configurator
 {
     using System.Collections.Generic;
-    using Common.Internal;
+    using global::Common.Internal;
 
     /// <summary>
     /// Static identity of the Canvas; Product_ID is the key used to choose device resolvers and to

@@ -1,10 +1,10 @@
 namespace NanoleafLib.Configurator
 {
     using System.Linq;
-    using Common.Configurator;
-    using Common.Internal;
-    using Common.MappingsLib;
-    using Common.ProfileLib;
+    using global::Common.Configurator;
+    using global::Common.Internal;
+    using global::Common.MappingsLib;
+    using global::Common.ProfileLib;
     using Contract.Common;
     using Contract.DefaultMappingsLib;
     using Contract.Feature.Mode;

@@ -1,8 +1,8 @@
 namespace NanoleafLib.Configurator
 {
     using System.Collections.Generic;
-    using Common.Configurator;
-    using Common.Internal;
+    using global::Common.Configurator;
+    using global::Common.Internal;
     using Contract.ChromaSDKLib;
     using Contract.Common;
     using Contract.DefaultMappingsLib;

@@ -1,6 +1,6 @@
 namespace NanoleafLib.Configurator
 {
-    using Common.Internal;
+    using global::Common.Internal;
     using Contract.Common;
     using Contract.LedBrightnessLib;
     using Contract.MappingsLib;

@@ -36,7 +36,7 @@ namespace NanoleafLib.Storage
                     return result;
                 
                 uint pid = item.Device.Product_ID;
-                Controller controller;
+                Contract.NanoleafLib.Controller controller;
                 // The string check always passes for a uint; the real gate is a detected
                 // controller that has at least one panel.
                 if (string.IsNullOrEmpty(pid.ToString()) == false && _nanoDetection.GetController(out controller) && controller != null && controller.Panels.Count > 0)

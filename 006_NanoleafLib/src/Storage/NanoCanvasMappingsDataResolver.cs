@@ -46,7 +46,7 @@ namespace NanoleafLib.Storage
                 if (string.IsNullOrEmpty(item.Device.Product_ID.ToString()) == false)
                 {
                     Profile prof = item.Profile;
-                    Controller controller;
+                    Contract.NanoleafLib.Controller controller;
                     if (_nanoDetection.GetController(out controller) && controller != null && controller.Panels.Count > 0)
                     {
                         foreach (var panel in controller.Panels)
@@ -101,7 +101,7 @@ namespace NanoleafLib.Storage
                 {
                     if (string.IsNullOrEmpty(item.Device.Product_ID.ToString()) == false && (_writer != null))
                     {
-                        Controller controller;
+                        Contract.NanoleafLib.Controller controller;
                         if (!_nanoDetection.GetController(out controller) || controller == null || controller.Panels.Count <= 0)
                         {
                             _logger.Error($"{MethodBase.GetCurrentMethod().Name}: Invalid data.");
