@@ -12,6 +12,14 @@ namespace MappingBaseM
     {
         private unsafe sRSy3_MapCtrl* m_pCtrl;
 
+        public unsafe CMapCtrlM()
+        {
+            // The native control block, value-initialised; blt frees it with the same 16 bytes.
+            sRSy3_MapCtrl* pRSy3_MapCtrl = (sRSy3_MapCtrl*)Module1.@new(16u);
+            *pRSy3_MapCtrl = new sRSy3_MapCtrl();
+            this.m_pCtrl = pRSy3_MapCtrl;
+        }
+
         private unsafe void blt()
         {
             sRSy3_MapCtrl* pRSy3_MapCtrl = this.m_pCtrl;

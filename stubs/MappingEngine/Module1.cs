@@ -32,11 +32,11 @@ public static unsafe class Module1
     public static bool DriverMode;
     public static int ModulePid;
     public static readonly List<sDeviceInst> Devices = new List<sDeviceInst>();
-    public static readonly List<string> Log = new List<string>();
+    public static readonly List<(bool Error, string FnName, string Msg)> Log = new List<(bool, string, string)>();
     public static readonly Dictionary<long, bool> MappingEnabled = new Dictionary<long, bool>();
     public static readonly Dictionary<long, bool> FunctionLock = new Dictionary<long, bool>();
     public static readonly Dictionary<long, sKeymapInfo[]> Keymaps = new Dictionary<long, sKeymapInfo[]>();
-    public static readonly Dictionary<long, eDPadMode> DPadModes = new Dictionary<long, eDPadMode>();
+    public static readonly Dictionary<long, (sKeymapInfo Keymap, eDPadMode Mode)> DPadModes = new Dictionary<long, (sKeymapInfo, eDPadMode)>();
     public static readonly Dictionary<long, byte> ActuationPoints = new Dictionary<long, byte>();
     public static readonly Dictionary<long, byte> SecondaryActuationPoints = new Dictionary<long, byte>();
     public static readonly Dictionary<IntPtr, uint> Blocks = new Dictionary<IntPtr, uint>();
@@ -50,8 +50,9 @@ public static unsafe class Module1
 
     public static void delete(void* p, uint size)
     {
-        if (!Blocks.Remove((IntPtr)p))
-            throw new InvalidOperationException("delete of a block the engine does not hold");
+        if (!Blocks.TryGetValue((IntPtr)p, out uint held) || held != size)
+            throw new InvalidOperationException("delete of a block the engine does not hold at this size");
+        Blocks.Remove((IntPtr)p);
         Marshal.FreeHGlobal((IntPtr)p);
     }
 
@@ -61,7 +62,7 @@ public static unsafe class Module1
     public static void Feature_RemoveDevice(sDeviceInst* dev) => Devices.RemoveAll(d => d.Handle == dev->Handle);
     public static void Feature_SetDriverMode(bool driver) => DriverMode = driver;
     public static uint Feature_GetModulePid() => (uint)ModulePid;
-    public static void Feature_LogMessage(bool error, sbyte* fn, sbyte* msg) => Log.Add(new string(fn) + ": " + new string(msg));
+    public static void Feature_LogMessage(bool error, sbyte* fn, sbyte* msg) => Log.Add((error, new string(fn), new string(msg)));
     public static bool Mapping_ClearMappingCache(sDeviceInst* dev) => Keymaps.Remove(dev->Handle);
     public static bool Mapping_SetEnabled(sDeviceInst* dev, bool enabled) { MappingEnabled[dev->Handle] = enabled; return true; }
     public static bool Mapping_SetFunctionLock(sDeviceInst* dev, bool enabled) { FunctionLock[dev->Handle] = enabled; return true; }
@@ -75,7 +76,7 @@ public static unsafe class Module1
         return true;
     }
 
-    public static bool Mapping_SetDPadMode(sDeviceInst* dev, sKeymapInfo* keymap, eDPadMode mode) { DPadModes[dev->Handle] = mode; return true; }
+    public static bool Mapping_SetDPadMode(sDeviceInst* dev, sKeymapInfo* keymap, eDPadMode mode) { DPadModes[dev->Handle] = (*keymap, mode); return true; }
     public static bool Mapping_SetAnalogGlobalActuationPoint(sDeviceInst* dev, byte point) { ActuationPoints[dev->Handle] = point; return true; }
     public static bool Mapping_SetAnalogGlobalSecondaryActuationPoint(sDeviceInst* dev, byte point) { SecondaryActuationPoints[dev->Handle] = point; return true; }
 }
