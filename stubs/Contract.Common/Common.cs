@@ -28,6 +28,8 @@ namespace Contract.Common
         public uint Product_ID { get; set; }
         public uint Edition_ID { get; set; }
         public long Handle { get; set; }
+        public uint RegionId { get; set; }
+        public string Name { get; set; }
         public override string ToString() => $"Device {Product_ID}/{Edition_ID}/{Handle}";
     }
 

@@ -44,6 +44,29 @@ namespace Contract.ChromaSDKLib
 namespace Contract.LightingEffectsLib
 {
     public class LightingEffects { public static Guid _id = new Guid("5b0f6a71-0c55-4c3c-9e39-3a0c1d1f0a05"); }
+
+    public enum EffectType { ObjBlock, RandomBlock, CannedAnimation }
+
+    public class EffectColor
+    {
+        public byte Alpha { get; set; } = 255;
+        public byte Red { get; set; }
+        public byte Green { get; set; }
+        public byte Blue { get; set; }
+        public bool IsBlank { get; set; }
+    }
+
+    public class EffectRegion
+    {
+        public List<EffectColor> Colors { get; set; } = new List<EffectColor>();
+        public bool RandomColor { get; set; }
+    }
+
+    public class DeviceCell
+    {
+        public int Row { get; set; }
+        public int Col { get; set; }
+    }
 }
 
 namespace Contract.MappingStateLib
