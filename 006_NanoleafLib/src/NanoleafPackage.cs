@@ -22,6 +22,7 @@ namespace NanoleafLib
         {
             /// Common interface
             container.Register<INanoManager, NanoleafManager>(Lifestyle.Singleton);
+            container.Register<INanoDeviceDetection, NanoleafDeviceDetection>(Lifestyle.Singleton);
 
             /// Storage interface
             container.Register<INanoStorage, NanoleafDataResolver>(Lifestyle.Singleton);
