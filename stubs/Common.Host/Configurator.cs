@@ -60,9 +60,14 @@ namespace Common.Configurator
 
         public ConfiguratorManager(IEnumerable<BaseConfigurator> configurators) { _configurators = configurators; }
 
+        /// <summary>Each command with the configurators it was handed to.</summary>
+        public readonly List<KeyValuePair<object, BaseConfigurator>> Dispatched = new List<KeyValuePair<object, BaseConfigurator>>();
+
         public bool ExecuteCommand<TFeature, TResult>(IConfiguratorCommand<TFeature, TResult> command)
         {
             var targets = _configurators.Where(c => command.CanExecute(c)).ToList();
+            lock (Dispatched)
+                Dispatched.AddRange(targets.Select(c => new KeyValuePair<object, BaseConfigurator>(command, c)));
             return targets.Count > 0 && targets.All(c => c.DoCommand(command));
         }
     }
