@@ -30,7 +30,9 @@ namespace Service.Tests
                 Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Ixtelin\Synapse3\IxtelinChromaBroadcaster").Dispose();
             else
                 Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Ixtelin\Synapse3\IxtelinChromaBroadcaster", false);
-            int ssdp = FreePort();
+            int ssdp;
+            using (var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                ssdp = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
             Device = new NanoleafDevice(FreePort(), ssdp, model, new[] { new[] { 11, 0, 0, 0 }, new[] { 22, 100, 0, 60 } });
             Environment.SetEnvironmentVariable("NANOLEAF_DATA_DIR", Path.Combine(Root, "data"));
             Environment.SetEnvironmentVariable("NANOLEAF_DISCOVERY_ENDPOINT", "127.0.0.1:" + ssdp);
