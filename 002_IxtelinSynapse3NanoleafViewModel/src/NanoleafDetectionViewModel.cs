@@ -86,9 +86,9 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
             _nanoleafHubClient.OnNanoleafStatusChanged += _NanoleafHubClient_OnNanoleafStatusChanged;
             IsLightTheme = AccountsClient.Instance().GetUITheme() == UiTheme.Light;
             AccountsClient.Instance().UIThemeChanged += NanoleafDetectionViewModel_UIThemeChanged;
-            Status = NanoleafDetectionStatus.Detecting;
+            Status = NanoleafDetectionStatus.SCANNING;
             // Lookup runs off the UI thread because GetController is a blocking call; the screen
-            // shows Detecting meanwhile.
+            // shows SCANNING meanwhile.
             Task.Run(() => FindAndDiscover());
 
             _timer.Elapsed += _timer_Elapsed;
@@ -153,10 +153,10 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
                     // The placeholder address resets the manual entry so FindController ignores it
                     // until a new address is typed.
                     IpAddress = EMPTY_IP_ADDRES;
-                    Status = NanoleafDetectionStatus.Error;
+                    Status = NanoleafDetectionStatus.NOT_FOUND;
                     break;
                 case NanoleafStatus.Connected:
-                    Status = NanoleafDetectionStatus.Idle;
+                    Status = NanoleafDetectionStatus.PAIRED;
                     break;
                 case NanoleafStatus.Disconnected:
                     ResetDone();
@@ -165,13 +165,13 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
                     // Paired means the controller now waits for the user to confirm on the device,
                     // which the one-minute countdown tracks.
                     SetTimer();
-                    Status = NanoleafDetectionStatus.WaitingForPair;
+                    Status = NanoleafDetectionStatus.PAIRING;
                     break;
                 case NanoleafStatus.PairSuccess:
                     await OnPaired();
                     break;
                 case NanoleafStatus.Pairing:
-                    Status = NanoleafDetectionStatus.Pairing;
+                    Status = NanoleafDetectionStatus.BRIDGE_FOUND;
                     break;
                 case NanoleafStatus.ResetDone:
                     break;
@@ -184,7 +184,7 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
 
         private void ResetDone()
         {
-            Status = NanoleafDetectionStatus.None;
+            Status = NanoleafDetectionStatus.SCAN_NEEDED;
             // Raised on the UI thread since hub callbacks can arrive on other threads.
             Application.Current.Dispatcher.Invoke(() => { OnNanoleafDeviceUnLoaded?.Invoke(); });
         }
@@ -230,7 +230,7 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
             {
                 ApplicationSetting.GetApplicationSettingInstance().CurrentDevice = UtilityFunctions.ConvertToDeviceInfo(device);
             }
-            Status = NanoleafDetectionStatus.Paired;
+            Status = NanoleafDetectionStatus.PAIRED;
             // Listeners are invoked on the UI thread because this method may run on a worker or
             // hub-callback thread.
             Application.Current.Dispatcher.Invoke(() => { OnNanoleafDeviceLoaded?.Invoke(NanoleafController); });
@@ -238,13 +238,13 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
 
         private void Discover(object obj)
         {
-            Status = NanoleafDetectionStatus.Detecting;
+            Status = NanoleafDetectionStatus.SCANNING;
             _nanoleafClient?.Discover();
         }
 
         private void Abort(object obj)
         {
-            Status = NanoleafDetectionStatus.None;
+            Status = NanoleafDetectionStatus.SCAN_NEEDED;
             _nanoleafClient?.Abort();
         }
 
@@ -253,7 +253,7 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
             // Nothing is searched for an empty address or the placeholder shown after a connect
             // error.
             if (string.IsNullOrEmpty(IpAddress) || IpAddress.Equals(EMPTY_IP_ADDRES)) return;
-            Status = NanoleafDetectionStatus.Detecting;
+            Status = NanoleafDetectionStatus.SCANNING;
             _nanoleafClient?.FindController(IpAddress?.ToString());
         }
 

@@ -1,0 +1,27 @@
+// Stand-in for the host app's Ixtelin.Synapse3.ViewModelCommon: the command type its view models bind buttons to.
+using System;
+using System.Windows.Input;
+
+namespace Ixtelin.Synapse3.ViewModelCommon
+{
+    /// <summary>A command that runs the given action with the command parameter; always executable.</summary>
+    public class RelayCommand : ICommand
+    {
+        private readonly Action<object> _execute;
+
+        public RelayCommand(Action<object> execute)
+        {
+            _execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => _execute(parameter);
+    }
+}
