@@ -33,6 +33,7 @@ using Microsoft.Win32;
 using NanoleafLib;
 using NanoleafLib.Hub;
 using SimpleInjector;
+using SimpleInjector.Advanced;
 using SimpleInjector.Integration.WebApi;
 
 namespace ServiceStart
@@ -85,12 +86,15 @@ namespace ServiceStart
             container.RegisterSingleton<ILocalWriter>(writer);
             container.RegisterSingleton<IMappingsChecker>(new MappingsChecker());
             container.RegisterSingleton<IMappingCallbackManager>(new MappingCallbackManager());
-            container.RegisterCollection<IDeviceFeatureResolver<FeatureMode>>(new Type[0]);
-            container.RegisterCollection<IDeviceFeatureResolver<LedBrightness>>(new Type[0]);
-            container.RegisterCollection<IDeviceMappingsResolver>(new Type[0]);
-            container.RegisterCollection<IDataFeatureResolver<UISettings>>(new Type[0]);
-            container.RegisterCollection<IDataProfileResolver>(new Type[0]);
-            container.RegisterCollection<IDataFeatureResolver<LedBrightness>>(new Type[0]);
+            // The host's generic resolvers (Id 0), one singleton each, beside which plug-ins append their own.
+            void Append<TService, TImpl>() where TImpl : class, TService => container.AppendToCollection(typeof(TService), Lifestyle.Singleton.CreateRegistration<TImpl>(container));
+            Append<IDeviceFeatureResolver<FeatureMode>, Resolver.Hardware.DeviceFeatureResolver<FeatureMode>>();
+            Append<IDeviceFeatureResolver<LedBrightness>, Resolver.Hardware.DeviceFeatureResolver<LedBrightness>>();
+            Append<IDeviceMappingsResolver, Resolver.Hardware.DeviceMappingsResolver>();
+            Append<IDataFeatureResolver<UISettings>, Resolver.Storage.FeatureDataResolver<UISettings>>();
+            Append<IDataProfileResolver, Resolver.Storage.ProfileLib.ProfileDataResolver>();
+            Append<IDataFeatureResolver<LedBrightness>, Resolver.Storage.FeatureDataResolver<LedBrightness>>();
+            Append<IDataMappingsResolver, Resolver.Storage.MappingsLib.MappingsDataResolver>();
 
             new NanoleafPackage().RegisterServices(container);
 

@@ -224,7 +224,7 @@ namespace NanoleafLib.Configurator
                 ledBrightness.Profile.Name = item.Name;
                 Set(ledBrightness);
 
-                Mappings mapping = new Mappings();
+                Mappings mapping = new Mappings { Device = item.Device };
                 mapping.Profile = item;
                 Get(ref mapping);
                 mapping.Profile.Name = item.Name;
@@ -256,7 +256,7 @@ namespace NanoleafLib.Configurator
             // ignored, so Add reports success once the profile itself is stored.
             Add(ref ledBrightness);
 
-            Mappings mapping = new Mappings();
+            Mappings mapping = new Mappings { Device = item.Device };
             mapping.Profile = item;
             Add(ref mapping);
             return true;
@@ -330,7 +330,7 @@ namespace NanoleafLib.Configurator
                     srcLed.Profile = item;
                     Set(srcLed);
 
-                    Mappings srcMap = new Mappings { Profile = srcProfile };
+                    Mappings srcMap = new Mappings { Device = srcProfile.Device, Profile = srcProfile };
                     Get(ref srcMap);
                     srcMap.Profile = item;
                     Set(srcMap);
@@ -350,7 +350,7 @@ namespace NanoleafLib.Configurator
 
                 // Imported profiles get fresh brightness and mapping records, the same as Add,
                 // rather than any imported values.
-                Mappings mapping = new Mappings { Profile = item };
+                Mappings mapping = new Mappings { Device = item.Device, Profile = item };
                 Add(ref mapping);
                 return true;
             }

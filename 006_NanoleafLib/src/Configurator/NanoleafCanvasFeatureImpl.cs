@@ -312,7 +312,8 @@ namespace NanoleafLib.Configurator
             {
                 var mappings = new Mappings
                 {
-                    Device = device
+                    Device = device,
+                    Profile = new Profile { Device = device }
                 };
 
                 // Sends only when the store reports changed mappings and the list is not empty, so

@@ -59,8 +59,7 @@ namespace NanoleafLib.Configurator
                 }
 
                 // Mappings...
-                var mappings = new Mappings {Profile = profile};
-                // Mappings are looked up by profile alone, without a Device.
+                var mappings = new Mappings {Device = device, Profile = profile};
                 if (!_dataImpl.Get(ref mappings) || !_deviceImpl.Set(mappings))
                 {
                     _logger.Error("Failed to set active mappings.");

@@ -156,15 +156,15 @@ namespace NanoleafLib.Storage
                         if (result == true)
                         {
                             // Each panel may hold at most a normal and a hypershift mapping. With
-                            // more than two, all of that panel's mappings are dropped; if it then
-                            // has no normal mapping, a fresh default is added. Example: 3 entries
-                            // become 0, then 1.
+                            // more than two, all of that panel's mappings are dropped (the count
+                            // follows); if it then has no normal mapping, a fresh default is added.
+                            // Example: 3 entries become 0, then 1.
                             foreach (var panel in controller.Panels.ToList())
                             {
                                 var count = item.MappingList.Count(x => x.IDInput.ID.Equals(panel.ID));
                                 if (count > 2)
                                 {
-                                    item.MappingList.RemoveAll(x => x.IDInput.ID.Equals(panel.ID));
+                                    count -= item.MappingList.RemoveAll(x => x.IDInput.ID.Equals(panel.ID));
                                 }
                                 if (count < 2 && (item.MappingList.Any(x => x.IDInput.ID.Equals(panel.ID) && !x.IsHyperShift)) == false)
                                 {
