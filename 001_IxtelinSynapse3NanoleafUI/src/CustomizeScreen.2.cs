@@ -1,29 +1,14 @@
 using Contract.Common;
 using Contract.KeymappingsLib;
 using Contract.LightingEffectsLib;
-using Contract.Macro;
 using NanoleafModel;
 using Ixtelin.Synapse3.ButtonAssignment;
 using Ixtelin.Synapse3.ButtonAssignment.Common;
 using Ixtelin.Synapse3.ButtonAssignmentFactory;
-using Ixtelin.Synapse3.ButtonModel;
 using Ixtelin.Synapse3.Common;
-using Ixtelin.Synapse3.Configurator.Plugins.Utility;
-using Ixtelin.Synapse3.DefaultButtonAssignment;
-using Ixtelin.Synapse3.DisableControl;
-using Ixtelin.Synapse3.HyperShiftControl;
-using Ixtelin.Synapse3.InterdeviceControl;
-using Ixtelin.Synapse3.KeyboardFunction;
-using Ixtelin.Synapse3.Macros.Common.Utilities;
-using Ixtelin.Synapse3.Macros.Engine.Interfaces;
 using Ixtelin.Synapse3.Model;
-using Ixtelin.Synapse3.MouseFunction;
-using Ixtelin.Synapse3.MultiMedia;
 using Ixtelin.Synapse3.NanoleafViewModel;
 using Ixtelin.Synapse3.ProfileControl;
-using Ixtelin.Synapse3.TextFunction;
-using Ixtelin.Synapse3.TurboModeFunction;
-using Ixtelin.Synapse3.Windows8Charms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -418,7 +403,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
             oldButtonActionBaseModel = objHypershiftModel.Copy();
             // Shows the hypershift-specific panel. Nothing in this method collapses it again when
             // another function type is chosen.
-            razerhypershift.Visibility = Visibility.Visible;
+            ixtelinhypershift.Visibility = Visibility.Visible;
          }
          else
          {

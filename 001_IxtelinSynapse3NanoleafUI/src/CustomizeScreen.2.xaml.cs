@@ -4,7 +4,6 @@ using NanoleafModel;
 using Ixtelin.Synapse3.ButtonAssignment;
 using Ixtelin.Synapse3.Common;
 using Ixtelin.Synapse3.CommonResources;
-using Ixtelin.Synapse3.CustomizeView;
 using Ixtelin.Synapse3.Logging;
 using Ixtelin.Synapse3.Model;
 using Ixtelin.Synapse3.NanoLeafCustomizeView;
@@ -188,12 +187,12 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
             // Any earlier keyboard hook is released and mapping is turned back on before the new
             // panel is built. Only the keyboard panel turns mapping off again, while it records.
-            razerhypershift.Visibility = Visibility.Collapsed;
+            ixtelinhypershift.Visibility = Visibility.Collapsed;
             RemoveHooks();
             SetMappingState(true);
             // The factory returns null for types it does not know. In that case the panel is
             // emptied and nothing else below runs.
-            BtnAssignmentScreenInterface _objAssignment = ButtonAssignmentFactory.CreateandReturnObj(newUIType);
+            BtnAssignmentScreenInterface _objAssignment = ButtonAssignmentFactory.ButtonAssignmentFactory.CreateandReturnObj(newUIType);
             if (_objAssignment != null)
             {
                 ButtonAssignmentContent.Content = _objAssignment;

@@ -6,8 +6,6 @@ namespace Ixtelin.Synapse3.NanoleafUI
     using Ixtelin.Synapse3.Logging;
     using Ixtelin.Synapse3.Model;
     using Contract.Mappings;
-    using Contract.MappingState;
-    using Synapse3.Macros.Common.Utilities;
     using Ixtelin.Synapse3.NanoLeafCustomizeView;
 
     /// <summary>
@@ -15,9 +13,6 @@ namespace Ixtelin.Synapse3.NanoleafUI
     /// </summary>
     public partial class CustomizeScreen : UserControl, IMacro
     {
-        public INanoLeafCustomizeView NanoLeafCustomizeViewControl;
-        private IBaseModel getSetObjIBaseModel;
-
         /// <summary>
         /// Returns true when the model being edited differs from what the button already holds. A
         /// null button or a null model always yields false.

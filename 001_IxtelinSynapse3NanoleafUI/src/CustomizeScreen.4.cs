@@ -10,15 +10,10 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Contract.Common;
-using Contract.Keymappings;
 using Contract.MappingsLib;
 using Ixtelin.Synapse3.Common;
-using Ixtelin.Synapse3.Macros.Common.Utilities;
 using Ixtelin.Synapse3.Model;
 using Ixtelin.Synapse3.NanoleafViewModel;
-using Ixtelin.Synapse3.NanoleafUI.Controls;
-using Ixtelin.Synapse3.DynamicTabMenu;
-using Ixtelin.Synapse3.NanoleafModel;
 #endregion
 
 namespace Ixtelin.Synapse3.NanoleafUI

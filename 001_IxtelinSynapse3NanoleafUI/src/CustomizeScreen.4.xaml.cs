@@ -3,7 +3,6 @@ using Contract.LightingEffectsLib;
 using Contract.MappingsLib;
 using Contract.MacroLib;
 using Ixtelin.Synapse3.ButtonAssignmentFactory;
-using Ixtelin.Synapse3.ButtonAssignmentScreenInterface;
 using Ixtelin.Synapse3.Common;
 using Ixtelin.Synapse3.Logging;
 using Ixtelin.Synapse3.Model;
@@ -48,7 +47,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
                     List<ButtonModel> objButton = new List<ButtonModel>();
                     // The top-right button and the four scroll-wheel directions use different key
                     // names in the mapping and in the button models, so they are translated one by
-                    // one. Every other input is matched by its own name.
+                    // one. Every other input is a panel, matched by its id, as the top view names its
+                    // buttons ("Panel_<id>") and as the save path finds the mapping of a button.
                     if (objMapping.DKMInput.ToString() == UtilityFunctions.GetStringValue(HardwareKeyType.TOPRIGHT))
                         objButton = group.ButtonList.Where(
                             o => o.ButtonKey == KeyValue.TopRightButton.ToString()).ToList();
@@ -66,7 +66,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                             o => o.ButtonKey == KeyValue.ScrollWheelRight.ToString()).ToList();
                     else if (objMapping.DKMInput.ToString() != UtilityFunctions.GetStringValue(HardwareKeyType.MW_Unassigned_1) &&
                             objMapping.DKMInput.ToString() != UtilityFunctions.GetStringValue(HardwareKeyType.MW_Unassigned_2))
-                        objButton = group.ButtonList.Where(o => o.ButtonKey == objMapping.DKMInput.ToString()).ToList();
+                        objButton = group.ButtonList.Where(o => o.ButtonKey == "Panel_" + objMapping.IDInput.ID).ToList();
 
                     // If this group has no button with that key, the mapping is skipped for this
                     // group and the next group is tried.

@@ -22,18 +22,13 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
     using System.Windows.Media.Animation;
 
-    using Contract.Macro;
-
     using Ixtelin.Synapse3.ButtonAssignmentFunctionHelper;
     using Ixtelin.Synapse3.Common;
-    using Ixtelin.Synapse3.DefaultMapping;
     using Ixtelin.Synapse3.Logging;
     using Ixtelin.Synapse3.Model;
     using Ixtelin.Synapse3.NanoLeafCustomizeView;
     using Ixtelin.Synapse3.NanoleafViewModel;
     using Ixtelin.Synapse3.SwitchProfile;
-
-    using SynapseConfigurator.Plugins.Nanoleaf.MacroList;
 
     #endregion
 

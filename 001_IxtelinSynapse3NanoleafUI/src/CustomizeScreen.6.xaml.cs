@@ -232,7 +232,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 else
                     this.EnableCancelSaveButton();
             }
-            else if (ObjInterface.GetType() == typeof(SwitchProfile))
+            else if (ObjInterface.GetType() == typeof(ButtonAssignment.SwitchProfile))
             {
                 if (assignment == string.Empty)
                 {

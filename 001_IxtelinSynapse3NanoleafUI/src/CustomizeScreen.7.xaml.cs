@@ -2,14 +2,9 @@ namespace Ixtelin.Synapse3.NanoleafUI
 {
     #region
 
-    using Ixtelin.Synapse3.ButtonModel;
     using Ixtelin.Synapse3.Common;
     using Ixtelin.Synapse3.Configurator.Plugins;
-    using Ixtelin.Synapse3.CommonResources.Language;
-    using Ixtelin.Synapse3.DynamicTabMenu;
     using Ixtelin.Synapse3.DynamicTabMenuControl;
-    using Ixtelin.Synapse3.KeyboardFunction;
-    using Ixtelin.Synapse3.KeyboardFunctionModel;
     using Ixtelin.Synapse3.Logging;
     using Ixtelin.Synapse3.Model;
     using Ixtelin.Synapse3.NanoleafViewModel;
@@ -26,10 +21,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
     using System.Windows.Controls.Primitives;
     using System.Windows.Input;
     using System.Windows.Media.Animation;
-    using Ixtelin.Synapse3.MacroModel;
     using Contract.MacroLib;
-    using Ixtelin.Synapse3.MouseFunction;
-    using Ixtelin.Synapse3.MouseFunctionModel;
 
     #endregion
 
@@ -42,9 +34,6 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
         IBaseModel getSetObjIBaseModel = null; // Holds instance of ButtonAssignmentModels
         IBaseModel oldButtonActionBaseModel = null; // Holds instance of ButtonAssignmentModels
-
-        NanoleafViewModel objNanoLeafVM = null;
-        ButtonModel lastSelectedButtonModel = null;
 
         #endregion
 

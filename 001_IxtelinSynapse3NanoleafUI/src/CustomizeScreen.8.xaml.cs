@@ -7,11 +7,9 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
-using Contract.LightingEffects;
 using Contract.MacroLib;
 using Contract.MappingsLib;
 using Ixtelin.Synapse3.Common;
-using Ixtelin.Synapse3.CombinedLightingEffects.Common;
 using Ixtelin.Synapse3.CommonResources.Common;
 using Synapse3.Macros.Common.Utilities;
 using Ixtelin.Synapse3.DynamicTabMenuControl;
@@ -25,11 +23,6 @@ namespace Ixtelin.Synapse3.NanoleafUI
 {
     public partial class CustomizeScreen : UserControl, IMacro
     {
-
-        public static readonly DependencyProperty tbPluginSubMenuProperty =
-           DependencyProperty.Register("tbPluginSubMenu", typeof(TabControl), typeof(CustomizeScreen));
-        public static readonly DependencyProperty tabCustomizeProperty = DependencyProperty.Register("tabCustomize", typeof(RzTabItem), typeof(CustomizeScreen));
-
 
         public void UpdateMacroSettings(string assignment)
         {

@@ -9,7 +9,6 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
     using Contract.Common;
     using Contract.LightingEffectsLib;
-    using Contract.Macro;
     using Contract.Mappings;
 
     using Ixtelin.Synapse3.ButtonAssignment;
@@ -23,6 +22,20 @@ namespace Ixtelin.Synapse3.NanoleafUI
     /// </summary>
     public partial class CustomizeScreen : UserControl, IMacro
     {
+        // State of the mouse-assignment panel: its controller, the view shown per function key when nothing is
+        // assigned, the selected sub-option per function key, and the texts of its header and tooltips.
+        private AssignmentController objController = new AssignmentController();
+        private AssignmentController ControllerViewModel = null;
+        private MappingState mappingType = MappingState.defaultState;
+        private Dictionary<string, DefaultAssignmentUserControl> objUnAssignControlDictionary = new Dictionary<string, DefaultAssignmentUserControl>();
+        private Dictionary<string, int> dictButtonAssignmentSelectedIndex = new Dictionary<string, int>();
+        private KeyMappingGroup mapGroup = new KeyMappingGroup();
+        private string currentFunctionKeyName = string.Empty;
+        private string CatalogFunctionToolTip = string.Empty;
+        private string MouseResolution = string.Empty;
+        private string _DPStageCurrent = string.Empty;
+        private string functionKay = string.Empty;
+
         /// <summary>
         /// Triggers when a turbo mode assignment is made
         /// </summary>
@@ -464,6 +477,33 @@ namespace Ixtelin.Synapse3.NanoleafUI
         private void SetUnAssignColor(object sender)
         {
             this.BtnApply.IsEnabled = true;
+        }
+
+        private void SetToAllauraButtonFlyout()
+        {
+        }
+
+        /// <summary>A function counts as mapped while its button holds a mapping on the function's layer.</summary>
+        private void UpdateButtonModelStatus(AssignmentFunctions function)
+        {
+            function.SelectedButtonSetting.IsMapped = (function.IsHyperShift ? function.SelectedButtonSetting.InterDeviceHyperShift : function.SelectedButtonSetting.InterDeviceMapping) != null;
+        }
+
+        /// <summary>A wheel function goes back to its first sub-option.</summary>
+        private void HandleMWAssignments(AssignmentFunctions function)
+        {
+            if (function.FunctionKey == VirtualKey.MOUSE_WHEEL_UP_KEY || function.FunctionKey == VirtualKey.MOUSE_WHEEL_DOWN_KEY)
+                dictButtonAssignmentSelectedIndex[function.FunctionKey] = 0;
+        }
+
+        private void UpdateDefaultValueToMapping(AssignmentFunctions function)
+        {
+            function.SelectedButtonSetting.AssignmentValue = function.SelectedButtonSetting.DefaultValue;
+        }
+
+        private Panel GetborderForFunction(AssignmentFunctions function)
+        {
+            return objUnAssignControlDictionary[function.FunctionKey].Content as Panel;
         }
 
         private Mapping GetMappingByKeyId(List<Mapping> mappingList, int backLight_KB)

@@ -24,7 +24,6 @@ using Contract.DefaultMappingsLib;
 using Contract.KeymappingsLib;
 using Contract.MacroLib;
 using Contract.LightingEffectsLib;
-using Contract.MappingState;
 using Ixtelin.Synapse3.Logging;
 using Ixtelin.Synapse3.ButtonAssignment;
 using Ixtelin.Synapse3.SaveRemappedButton;
@@ -49,8 +48,6 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
         private List<LightingEffects> objLightPacks = null;
         private bool IsFromRemap = false;
-        private IBaseModel getSetObjIBaseModel;
-        private IBaseModel oldButtonActionBaseModel;
         private DeviceEventsClient dec = null;
         private Profile objCurrentSelectedProfile;
         private IKeyboardMouseEvents globalHook;
@@ -82,7 +79,6 @@ namespace Ixtelin.Synapse3.NanoleafUI
         private KeyboardKeysClient _keyLib = null;
         private bool _isLoading = false;
         #region Dependency Properties
-        public IBaseModel GetSetObjIBaseModel { get; set; }
         [DllImport("user32.dll")]
         private static extern IntPtr GetForegroundWindow();
         [DllImport("user32.dll", SetLastError = true)]

@@ -129,8 +129,9 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 BrightnessControl?.Unload();
 
                 // Clearing the index lets the next selection after a reload differ from -1 and
-                // pass the guard in TbPluginSubMenu_SelectionChanged.
-                TbPluginSubMenu.SelectedIndex = -1;
+                // pass the guard in TbPluginSubMenu_SelectionChanged. SetCurrentValue keeps the
+                // index bound to the view model's SelectedTabIndex.
+                TbPluginSubMenu.SetCurrentValue(TabControl.SelectedIndexProperty, -1);
                 CustomizeScreen.MainControl_Unloaded(sender, e);
             }
         }
@@ -159,7 +160,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
         public int SelectedTab
         {
-            set { TbPluginSubMenu.SelectedIndex = value; }
+            set { TbPluginSubMenu.SetCurrentValue(TabControl.SelectedIndexProperty, value); }
         }
 
         public string SelectedGrid
@@ -189,10 +190,11 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
         private void TbPluginSubMenu_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Acts only on a real user change: skips the cleared index (-1) set on unload, a
-            // reselect of the tab the view model already holds, and re-entry while isLoading is
-            // set by the nested selection that LoadSelectedTab or the history update can raise.
-            if (sender is TabControl && (sender as TabControl).SelectedIndex != -1 && _viewModel.SelectedTabIndex != (sender as TabControl).SelectedIndex
+            // Acts only on a real user change of the tab: skips selection changes bubbling up from
+            // the lists inside the tabs, the cleared index (-1) set on unload, a reselect of the tab
+            // the view model already holds, and re-entry while isLoading is set by the nested
+            // selection that LoadSelectedTab or the history update can raise.
+            if (e.OriginalSource == sender && sender is TabControl && (sender as TabControl).SelectedIndex != -1 && _viewModel.SelectedTabIndex != (sender as TabControl).SelectedIndex
                 && !isLoading)
             {
                 isLoading = true;
@@ -248,10 +250,9 @@ namespace Ixtelin.Synapse3.NanoleafUI
                     IsMouseDown = false;
                     IsMouseUp = true;
                     TabItem t = (TabItem)sender;
-                    Grid g = t.Header as Grid;
-                    // Assumes the header is a Grid whose first child is the Label, as every tab in
-                    // the XAML is built.
-                    Label lbl = g.Children[0] as Label;
+                    // Assumes the header is the Label, as every tab in the XAML is built (and as
+                    // CustomizeScreen reads it).
+                    Label lbl = t.Header as Label;
                     lbl.Opacity = 1.0;
 
                     ((TabItem)sender).IsSelected = true;
@@ -275,7 +276,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 // The menu name is the pluginListDictionary key mapped to 21; FirstOrDefault gives
                 // null when no key has that value.
                 model.MenuItem = UtilityFunctions.pluginListDictionary.Where(p => p.Value == 21).Select(p => p.Key).FirstOrDefault();
-                model.SubMenuItem = tabItem.Header.ToString();
+                model.SubMenuItem = ((Label)tabItem.Header).Content.ToString();
                 model.SubMenuItemIndex = TbPluginSubMenu.SelectedIndex;
                 model.IsCurrent = true;
                 model.DeviceName = "NANOLEAF".ToUpperInvariant();

@@ -124,5 +124,15 @@ namespace Ixtelin.Synapse3.NanoleafUI
 	        // inside it. StaysOpen is false, so an outside click cancels.
 	        rzClearAvatarPop.IsOpen = true;
 	    }
+
+		/// <summary>
+		/// Closes the confirmation popup once the unpair command has been given.
+		/// </summary>
+		/// <param name="sender">The Sender object.</param>
+		/// <param name="e">RoutedEventArgs.</param>
+		private void btnDeleteConfirm_Click(object sender, RoutedEventArgs e)
+	    {
+	        rzClearAvatarPop.IsOpen = false;
+	    }
 	}
 }

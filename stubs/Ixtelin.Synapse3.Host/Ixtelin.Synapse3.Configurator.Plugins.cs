@@ -15,4 +15,20 @@ namespace Ixtelin.Synapse3.Configurator.Plugins
         void OnPluginStop();
         void OnPluginStateChanged(bool isMaximized, TabControl objtab);
     }
+
+    /// <summary>Base of a device plug-in the host loads: its panel, its customize view, start and stop.</summary>
+    public abstract class PluginBase
+    {
+        public abstract UserControl GetUiContent();
+
+        public virtual ICustomizeView GetCustomizeView() => null;
+
+        public virtual void OnPluginStart()
+        {
+        }
+
+        public virtual void OnPluginStop()
+        {
+        }
+    }
 }
