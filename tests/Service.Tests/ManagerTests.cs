@@ -147,7 +147,6 @@ namespace Service.Tests
                 Assert.Empty(host.Devices.List);
                 Assert.Equal(0u, host.Detection.GetConnectedControllerCount());
 
-                host.Detection.Start();
                 host.Raise(NanoleafStatus.Created);
                 accounts.Logout();
                 Assert.Empty(host.Devices.List);
@@ -183,9 +182,12 @@ namespace Service.Tests
                     accounts.UserSettingsLoaded(UserSettingsChangedEnum.ApplicationTermination);
                     Assert.Empty(devices.List);
 
+                    var statuses = new System.Collections.Generic.List<NanoleafStatus>();
+                    detection.NanoleafStatusChangedSR += a => statuses.Add(a.Status);
                     int searches = host.Rig.Device.Searches;
                     accounts.UserSettingsLoaded(UserSettingsChangedEnum.Login);
                     Assert.True(host.Rig.Device.Searches > searches);
+                    Assert.DoesNotContain(NanoleafStatus.Pairing, statuses);
                     Assert.Equal(774u, devices.List.Single().Device.Product_ID);
                     Assert.Equal(new[] { 11, 22 }, container.GetInstance<INanoManager>().GetPanels().Select(p => p.ID));
                 }

@@ -31,6 +31,7 @@ namespace NanoleafLib.Common
         private readonly ITextLogger _logger;
         private readonly HttpClient _http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
         private readonly object _sync = new object();
+        private readonly object _polling = new object();
         private readonly string _discoveryEndpoint = Setting("NANOLEAF_DISCOVERY_ENDPOINT", "239.255.255.250:1900");
         private readonly int _controllerPort = int.Parse(Setting("NANOLEAF_CONTROLLER_PORT", "16021"));
         private readonly int _discoveryMilliseconds = int.Parse(Setting("NANOLEAF_DISCOVERY_MS", "3000"));
@@ -70,7 +71,7 @@ namespace NanoleafLib.Common
             lock (_sync)
             {
                 if (_watch == null)
-                    _watch = new Timer(_ => Poll(), null, 0, _pollMilliseconds);
+                    _watch = new Timer(_ => Poll(true), null, 0, _pollMilliseconds);
             }
             return true;
         }
@@ -83,6 +84,8 @@ namespace NanoleafLib.Common
                 _watch = null;
                 _connected = false;
             }
+            // A reading under way ends before Stop returns, so nothing it reports comes after.
+            lock (_polling) { }
             Cancel();
             return true;
         }
@@ -107,7 +110,8 @@ namespace NanoleafLib.Common
             lock (_sync)
             {
                 _discovered = found;
-                known = _paired != null && _paired.Controller.DeviceID == found.DeviceID;
+                // A controller paired by its address has its serial number as id, not the search's device id.
+                known = _paired != null && (_paired.Controller.DeviceID == found.DeviceID || _paired.Controller.Location == found.Location);
                 if (known)
                     _paired.Controller.Location = found.Location;
             }
@@ -327,19 +331,25 @@ namespace NanoleafLib.Common
         /// when its panels changed, Off and On with its power, ChromaCustomOn and ChromaCustomNotOn as the
         /// external (host) control of its lighting starts and ends.
         /// </summary>
-        private void Poll()
+        private void Poll(bool watching = false)
         {
-            Nanoleaf paired;
-            string token;
-            lock (_sync)
-            {
-                paired = _paired;
-                token = _token;
-            }
-            if (paired == null || !Monitor.TryEnter(paired))
-                return;
+            bool entered = false;
             try
             {
+                if (watching)
+                    Monitor.TryEnter(_polling, ref entered);
+                else
+                    Monitor.Enter(_polling, ref entered);
+                Nanoleaf paired;
+                string token;
+                lock (_sync)
+                {
+                    paired = _paired;
+                    token = _token;
+                }
+                if (!entered || paired == null || (watching && _watch == null))
+                    return;
+
                 JObject info = ReadInfo(paired.Controller.Location, token, out HttpStatusCode code);
                 if (info == null)
                 {
@@ -380,7 +390,8 @@ namespace NanoleafLib.Common
             }
             finally
             {
-                Monitor.Exit(paired);
+                if (entered)
+                    Monitor.Exit(_polling);
             }
         }
 
