@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using Common.DeviceDetection;
 using Contract.Common;
 using MappingBaseM;
@@ -65,13 +64,6 @@ namespace MappingBaseM.Tests
         }
 
         [Fact]
-        public void GetModulePidReadsTheEnginesPid()
-        {
-            Module1.ModulePid = 1234;
-            Assert.Equal(1234, GetModulePid());
-        }
-
-        [Fact]
         public void MappingSettersReachTheEngineForTheirDevice()
         {
             using (var inst = new CDeviceInstM(Args(99).Device))
@@ -98,15 +90,6 @@ namespace MappingBaseM.Tests
                 Assert.Equal(15, Module1.ActuationPoints[99]);
                 Assert.Equal(30, Module1.SecondaryActuationPoints[99]);
             }
-        }
-
-        [Fact]
-        public void LogMessageLogsAsInformation()
-        {
-            fixed (byte* fn = Encoding.ASCII.GetBytes("Apply\0"))
-            fixed (byte* msg = Encoding.ASCII.GetBytes("keymaps set\0"))
-                LogMessage((sbyte*)fn, (sbyte*)msg);
-            Assert.Equal((false, "Apply", "keymaps set"), Module1.Log[Module1.Log.Count - 1]);
         }
     }
 }

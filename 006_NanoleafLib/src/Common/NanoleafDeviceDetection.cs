@@ -210,6 +210,9 @@ namespace NanoleafLib.Common
             }
 
             bool known = GetRawDevice() != null;
+            // The device of the controller paired before leaves the host while it is still the paired one.
+            if (known)
+                StatusChanged(NanoleafStatus.Deleted);
             var paired = new Nanoleaf { Status = NanoleafStatus.PairSuccess, Controller = Describe(controller, info, pid) };
             lock (_sync)
             {
@@ -293,7 +296,6 @@ namespace NanoleafLib.Common
 
         public void StatusChanged(NanoleafStatus status)
         {
-            _status = status;
             NanoleafStatusChanged?.Invoke(new NanoleafDeviceDetection_EventArgs(status));
         }
 
