@@ -91,7 +91,7 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
         }
 
         /// <summary>
-        /// A factor above 1 shrinks the layout, and the axis that needs the larger shrink decides it.
+        /// A factor above 1 shrinks the layout, and the axis that overflows more decides it.
         /// Margins are left out because they are never scaled. Width 458 into 300 with an 8 margin
         /// gives 458/292, about 1.57.
         /// </summary>
@@ -100,8 +100,12 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
             //If new Panel's dimensions to be equal to canvas Dimensions
             if (_panelsTotalWidth > _topViewModel.CanvasWidth || _panelsTotalHeight > _topViewModel.CanvasHeight)
             {
-                _resizeFactor = Math.Max(_panelsTotalWidth / (_topViewModel.CanvasWidth - _totalBorderMarginAlongWidth),
-                    _panelsTotalHeight / (_topViewModel.CanvasHeight - _totalBorderMarginAlongHeight));
+                double widthRemainder = _panelsTotalWidth - _topViewModel.CanvasWidth;
+                double heightRemainder = _panelsTotalHeight - _topViewModel.CanvasHeight;
+                if (widthRemainder >= heightRemainder)
+                    _resizeFactor = _panelsTotalWidth / (_topViewModel.CanvasWidth - _totalBorderMarginAlongWidth);
+                else
+                    _resizeFactor = _panelsTotalHeight / (_topViewModel.CanvasHeight - _totalBorderMarginAlongHeight);
             }
             else
                 _resizeFactor = RESIZE_FACTOR;
@@ -189,11 +193,10 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
                 Width = _bridge.PanelSideLenght / _resizeFactor,
                 Height = _bridge.PanelSideLenght / _resizeFactor,
                 Source = new BitmapImage(new Uri(imageSourcePath)),
-                Name = string.Format("Panel_{0}", panel.ID),
-                IsHitTestVisible = false
+                Name = string.Format("Panel_{0}", panel.ID)
             };
-            // Later children draw on top, so the image covers the rectangle and the border; the
-            // image and the rectangle let the mouse through to the border's tooltip and click.
+            // Later children draw on top, so the image covers the rectangle; the border's style
+            // (BlockView) raises it above both.
             grid.Children.Add(panelBorder);
             grid.Children.Add(panelRect);
             grid.Children.Add(panelImage);

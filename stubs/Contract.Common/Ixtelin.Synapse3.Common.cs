@@ -2,9 +2,10 @@
 // ships with the mapping contract and the UI reads it under the same namespace as its other enums.
 namespace Ixtelin.Synapse3.Common
 {
-    /// <summary>Hardware inputs that are not numbered keys. Synonyms (one name per UI piece) share a value.</summary>
+    /// <summary>Hardware inputs that are not numbered keys (None for a numbered key or panel). Synonyms (one name per UI piece) share a value.</summary>
     public enum HardwareKeyType
     {
+        None = 0,
         Pad = 1,
         ScrollUp = 2, SCROLLWHEEL_UP = 2,
         ScrollDown = 3, SCROLLWHEEL_DOWN = 3,

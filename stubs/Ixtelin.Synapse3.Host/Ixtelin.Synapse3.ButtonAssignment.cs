@@ -233,9 +233,12 @@ namespace Ixtelin.Synapse3.ButtonAssignment
         /// <summary>Whether the shown keyboard editor waits for a key.</summary>
         public bool IsKeyRecordingSelected() => KeyboardFunction.Shown?.RecordKey.IsChecked == true;
 
+        /// <summary>The recorded key goes to the shown editor's model, which the unsaved-changes check compares.</summary>
         public void SetTextBoxKey(string key)
         {
             RecordedKey = key;
+            if (KeyboardFunction.Shown?.DataContext is KeyboardFunctionModel model)
+                model.RebindKeyTo = key;
             (string.IsNullOrEmpty(key) ? disableSave : enableSave)?.Invoke();
         }
 

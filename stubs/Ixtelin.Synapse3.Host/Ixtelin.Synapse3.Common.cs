@@ -108,14 +108,12 @@ namespace Ixtelin.Synapse3.Common
                 Application.Current.Resources[device.Product_ID + "_" + device.Edition_ID] = device.Name;
         }
 
-        /// <summary>Shows or hides a side panel at the given width; the placeholder, if any, takes its place while hidden.</summary>
+        /// <summary>Opens a side panel to the given width or shuts it to none (it stays in the tree, with its lists); the
+        /// placeholder, if any, shows while it is shut.</summary>
         public static void ShowHideButtonMapping(FrameworkElement panel, bool show, bool isListVisible, bool isActionVisible, FrameworkElement placeholder = null, int width = 227)
         {
             if (panel != null)
-            {
-                panel.Width = width;
-                panel.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
-            }
+                panel.Width = show ? width : 0;
             if (placeholder != null)
                 placeholder.Visibility = show ? Visibility.Collapsed : Visibility.Visible;
         }
@@ -288,7 +286,6 @@ namespace Ixtelin.Synapse3.Common
 {
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
-    using Contract.DefaultMappingsLib;
     using Contract.MacroLib;
     using Contract.MappingsLib;
     using Contract.MappingStateLib;
@@ -398,18 +395,38 @@ namespace Ixtelin.Synapse3.Common
         DPI_UP, DPI_DOWN, THUMB_TOP, WHEEL_LEFT, WHEEL_RIGHT,
     }
 
+    /// <summary>The string value the host gives an enum member; of synonyms, one carries it for all.</summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public class StringValueAttribute : Attribute
+    {
+        public StringValueAttribute(string value) => Value = value;
+
+        public string Value { get; }
+    }
+
+    /// <summary>A button's function; the string value is the function's name in the button list (ButtonAssignmentList_NanoLeaf.txt).</summary>
     public enum AssignmentType
     {
-        DefaultAssignment = 0, Keyboard = 1, KEYBOARD_FUNCTION = 1, KeyCode = 1, MouseFunction = 2, MOUSE = 2,
-        Sensitivity = 3, SENSITIVITY = 3, Interdevice = 4, INTERDEVICE = 4, MACRO = 5, SwitchProfile = 6, SWITCH_PROFILE = 6,
-        SwitchLighting = 7, SWITCH_LIGHTING = 7, LaunchProgram = 8, LAUNCH_PROGRAM = 8, TextBlock = 9, TEXT_FUNCTION = 9,
-        Multimedia = 10, MULTIMEDIA = 10, Windows8Charms = 11, WindowsShortcuts = 12, WINDOWS_SHORTCUT = 12,
-        Disable = 13, DISABLE = 13, Hypershift = 14, HYPERSHIFT = 14,
+        [StringValue("DEFAULT")] DefaultAssignment = 0,
+        [StringValue("KEYBOARD FUNCTION")] Keyboard = 1, KEYBOARD_FUNCTION = 1, KeyCode = 1,
+        [StringValue("MOUSE FUNCTION")] MouseFunction = 2, MOUSE = 2,
+        [StringValue("SENSITIVITY")] Sensitivity = 3, SENSITIVITY = 3,
+        [StringValue("INTER-DEVICE")] Interdevice = 4, INTERDEVICE = 4,
+        [StringValue("MACRO")] MACRO = 5,
+        [StringValue("SWITCH PROFILE")] SwitchProfile = 6, SWITCH_PROFILE = 6,
+        [StringValue("SWITCH LIGHTING")] SwitchLighting = 7, SWITCH_LIGHTING = 7,
+        [StringValue("LAUNCH PROGRAM")] LaunchProgram = 8, LAUNCH_PROGRAM = 8,
+        [StringValue("TEXT FUNCTION")] TextBlock = 9, TEXT_FUNCTION = 9,
+        [StringValue("MULTIMEDIA")] Multimedia = 10, MULTIMEDIA = 10,
+        Windows8Charms = 11,
+        [StringValue("WINDOWS SHORTCUTS")] WindowsShortcuts = 12, WINDOWS_SHORTCUT = 12,
+        [StringValue("DISABLE")] Disable = 13, DISABLE = 13,
+        [StringValue("HYPERSHIFT")] Hypershift = 14, HYPERSHIFT = 14,
     }
 
     public enum DisableAssignmentType { Disable = 0, DISABLE = 0, DISABLED = 0 }
 
-    public enum HyperShiftAssignmentType { Hypershift = 0, HYPERSHIFT = 0, KEY = 0 }
+    public enum HyperShiftAssignmentType { [StringValue("Hypershift")] Hypershift = 0, HYPERSHIFT = 0, KEY = 0 }
 
     /// <summary>Same numbering as Contract.MappingsLib.SensitivityAssignment apart from the service's
     /// increment/decrement swap.</summary>
@@ -496,8 +513,12 @@ namespace Ixtelin.Synapse3.Common
 
         private static readonly Dictionary<CallBackType, Func<object, bool>> pluginCallBacks = new Dictionary<CallBackType, Func<object, bool>>();
 
-        /// <summary>The value's name: synonyms give the same text.</summary>
-        public static string GetStringValue(this Enum value) => value.ToString();
+        /// <summary>The member's string value (shared by its synonyms), else its name.</summary>
+        public static string GetStringValue(this Enum value) =>
+            value.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                .Where(f => Equals(f.GetValue(null), value))
+                .Select(f => ((StringValueAttribute)Attribute.GetCustomAttribute(f, typeof(StringValueAttribute)))?.Value)
+                .FirstOrDefault(v => v != null) ?? value.ToString();
 
         public static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject => parent?.FindVisualChildren<T>().FirstOrDefault();
 
@@ -592,54 +613,6 @@ namespace Ixtelin.Synapse3.Common
             var key = (Keys)MapVirtualKey(scanCode, 1);
             return key == Keys.None ? string.Empty : (isNumericKey ? "Num " : string.Empty) + key;
         }
-
-        public void Dispose()
-        {
-        }
-    }
-
-    /// <summary>Client of the host's mapping service: the mappings of each device's active profile, kept in this process.</summary>
-    public class MappingClient : IDisposable
-    {
-        private static readonly Dictionary<Guid, List<Mapping>> byProfile = new Dictionary<Guid, List<Mapping>>();
-
-        /// <summary>A copy of the mappings of the device's active profile.</summary>
-        public Mappings GetByDeviceHandle(long handle)
-        {
-            var profile = new ProfileControllerClient().GetActiveProfileByDeviceHandle(handle);
-            lock (byProfile)
-            {
-                var list = byProfile.TryGetValue(profile.ProfileId, out var stored) ? stored : new List<Mapping>();
-                return new Mappings { Device = profile.Device, Profile = profile, MappingList = list.Select(m => new Mapping(m)).ToList() };
-            }
-        }
-
-        /// <summary>Stores the mappings in their profile, each replacing the one for the same input and layer.</summary>
-        public void Set(Mappings mappings)
-        {
-            lock (byProfile)
-            {
-                var profileId = mappings.Profile?.ProfileId ?? Guid.Empty;
-                if (!byProfile.TryGetValue(profileId, out var stored))
-                    byProfile[profileId] = stored = new List<Mapping>();
-                foreach (var mapping in mappings.MappingList)
-                {
-                    stored.RemoveAll(m => m.IsSameKey(mapping) && m.IsHyperShift == mapping.IsHyperShift);
-                    stored.Add(new Mapping(mapping));
-                }
-            }
-        }
-
-        public void Dispose()
-        {
-        }
-    }
-
-    /// <summary>Client of the host's default mappings; the host keeps none for the devices of this stand-in.</summary>
-    public class DefaultMappingClient : IDisposable
-    {
-        public Task<DefaultMappings> GetByDeviceHandle(long handle) =>
-            Task.FromResult(new DefaultMappings { Device = new Device { Handle = handle } });
 
         public void Dispose()
         {
