@@ -264,7 +264,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                             e.Handled = false;
                             // Restores the sub-menu index stored in the current navigation history
                             // entry.
-                            this.tbPluginSubMenu.SelectedIndex = UserNavigationHistory.GetInstance().UserNavigation.Where(p => p.IsCurrent.Equals(true)).FirstOrDefault().SubMenuItemIndex;
+                            this.tbPluginSubMenu.SetCurrentValue(TabControl.SelectedIndexProperty, UserNavigationHistory.GetInstance().UserNavigation.Where(p => p.IsCurrent.Equals(true)).FirstOrDefault().SubMenuItemIndex);
                         }
                     }
                 }

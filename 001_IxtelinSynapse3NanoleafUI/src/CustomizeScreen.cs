@@ -503,7 +503,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 // Set before the selected index is cleared, so selection-changed handlers that
                 // check it can ignore the -1.
                 selectedTabIndexInitialized = true;
-                tbPluginSubMenu.SelectedIndex = -1;
+                tbPluginSubMenu.SetCurrentValue(TabControl.SelectedIndexProperty, -1);
                 if (this.DataContext != null && ((NanoleafViewModel.NanoleafViewModel)this.DataContext).NanoleafModel.IsButtonListVisible)
                 {
                     ((NanoleafViewModel.NanoleafViewModel)this.DataContext).NanoleafModel.IsButtonListVisible = false;

@@ -176,6 +176,8 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
                 case NanoleafStatus.ResetDone:
                     break;
                 case NanoleafStatus.PairFailed:
+                    _timer.Stop();
+                    Status = NanoleafDetectionStatus.UNABLE_TO_PAIR;
                     break;
                 case NanoleafStatus.ResetError:
                     break;

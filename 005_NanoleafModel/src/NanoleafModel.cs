@@ -312,8 +312,6 @@ namespace NanoleafModel
     /// Pairing states in the order the detection flow moves through them; INVALID is -1 so the rest
     /// count up from 0 starting at SCAN_NEEDED.
     /// </summary>
-    // The one set of detection names (002 and 001 use these): panels ScanAndPair, ScanningNanoleaf, NotFound,
-    // FoundNewBridge, FinishPair, Retry show SCAN_NEEDED..UNABLE_TO_PAIR in order; PAIRED leaves the detection screen.
     public enum NanoleafDetectionStatus
     {
         INVALID = -1,

@@ -39,6 +39,11 @@ namespace Contract.Common
         public Device Device { get; set; }
         public Guid ProfileId { get; set; }
         public string Name { get; set; } = string.Empty;
+
+        /// <summary>Profiles are the same profile when their ids are equal, as the host compares them.</summary>
+        public override bool Equals(object obj) => obj is Profile other && other.ProfileId == ProfileId;
+
+        public override int GetHashCode() => ProfileId.GetHashCode();
     }
 
     public class Feature
