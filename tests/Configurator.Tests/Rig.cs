@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Web.Http;
 using Common.Configurator;
 using Common.Internal;
@@ -12,6 +10,7 @@ using Contract.NanoleafLib;
 using ControllerStandIn;
 using SimpleInjector;
 using ServiceStart;
+using Tests;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -28,7 +27,7 @@ namespace Configurator.Tests
         public Rig(string root = null)
         {
             Root = root ?? Path.Combine(Path.GetTempPath(), "nanoleaf-configurator-tests", Guid.NewGuid().ToString("N"));
-            Controller = new NanoleafDevice(FreePort(), FreePort(), "NL29", new[] { new[] { 11, 0, 0, 0 }, new[] { 22, 100, 0, 60 } });
+            Controller = new NanoleafDevice(FreePorts.Tcp(), FreePorts.Udp(), "NL29", new[] { new[] { 11, 0, 0, 0 }, new[] { 22, 100, 0, 60 } });
             Environment.SetEnvironmentVariable("NANOLEAF_DATA_DIR", Path.Combine(Root, "data"));
             Environment.SetEnvironmentVariable("NANOLEAF_CONTROLLER_PORT", Controller.Port.ToString());
             Container = ServiceHost.BuildContainer(new HttpConfiguration(), Path.Combine(Root, "storage"));
@@ -70,15 +69,6 @@ namespace Configurator.Tests
 
         public List<object> SentMappings => Container.GetAllInstances<Common.MappingsLib.IDeviceMappingsResolver>()
             .OfType<Resolver.Hardware.DeviceMappingsResolver>().Single().Sent;
-
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         public void Dispose()
         {

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Threading;
 using ControllerStandIn;
 using Contract.NanoleafLib;
 using Microsoft.Win32;
 using ServiceStart;
+using Tests;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -30,32 +30,21 @@ namespace Service.Tests
                 Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Ixtelin\Synapse3\IxtelinChromaBroadcaster").Dispose();
             else
                 Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Ixtelin\Synapse3\IxtelinChromaBroadcaster", false);
-            int ssdp;
-            using (var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-                ssdp = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
-            Device = new NanoleafDevice(FreePort(), ssdp, model, new[] { new[] { 11, 0, 0, 0 }, new[] { 22, 100, 0, 60 } });
+            int ssdp = FreePorts.Udp();
+            Device = new NanoleafDevice(FreePorts.Tcp(), ssdp, model, new[] { new[] { 11, 0, 0, 0 }, new[] { 22, 100, 0, 60 } });
             Environment.SetEnvironmentVariable("NANOLEAF_DATA_DIR", Path.Combine(Root, "data"));
             Environment.SetEnvironmentVariable("NANOLEAF_DISCOVERY_ENDPOINT", "127.0.0.1:" + ssdp);
             Environment.SetEnvironmentVariable("NANOLEAF_CONTROLLER_PORT", Device.Port.ToString());
             Environment.SetEnvironmentVariable("NANOLEAF_DISCOVERY_MS", "500");
             Environment.SetEnvironmentVariable("NANOLEAF_POLL_MS", "200");
             Environment.SetEnvironmentVariable("NANOLEAF_PAIRING_SECONDS", "3");
-            Service = ServiceHost.Start($"http://127.0.0.1:{FreePort()}/", Path.Combine(Root, "storage"));
+            Service = ServiceHost.Start($"http://127.0.0.1:{FreePorts.Tcp()}/", Path.Combine(Root, "storage"));
             var detection = Get<INanoDeviceDetection>();
             detection.NanoleafStatusChanged += a => { lock (Statuses) Statuses.Add(a.Status); };
             detection.NanoleafStatusChangedSR += a => { lock (Statuses) Statuses.Add(a.Status); };
         }
 
         public T Get<T>() where T : class => (T)Service.Container.GetInstance(typeof(T));
-
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         /// <summary>Sends verb to api/nanoleaf/action; the status code and the body.</summary>
         public (HttpStatusCode, string) Call(string verb, string action)

@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Contract.NanoleafLib;
 using Ixtelin.Synapse3.Common;
 using ControllerStandIn;
 using Microsoft.Win32;
+using Tests;
 using Xunit;
 
 namespace ViewModel.Tests
@@ -24,15 +23,6 @@ namespace ViewModel.Tests
     {
         private readonly NanoleafHttpClient _client = new NanoleafHttpClient();
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private sealed class Service : IDisposable
         {
             public readonly NanoleafDevice Device;
@@ -41,14 +31,12 @@ namespace ViewModel.Tests
 
             public Service()
             {
-                int ssdp;
-                using (var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-                    ssdp = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
-                Device = new NanoleafDevice(FreePort(), ssdp, "NL29", new[] { new[] { 11, 0, 0, 0 }, new[] { 22, 100, 0, 60 } });
+                int ssdp = FreePorts.Udp();
+                Device = new NanoleafDevice(FreePorts.Tcp(), ssdp, "NL29", new[] { new[] { 11, 0, 0, 0 }, new[] { 22, 100, 0, 60 } });
                 // The host machine has the broadcaster installed (the Synapse lighting flag is read only then).
                 Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Ixtelin\Synapse3\IxtelinChromaBroadcaster").Dispose();
 
-                string url = $"http://127.0.0.1:{FreePort()}/", root = Path.Combine(Path.GetTempPath(), "nanoleaf-ui-tests", Guid.NewGuid().ToString("N"));
+                string url = $"http://127.0.0.1:{FreePorts.Tcp()}/", root = Path.Combine(Path.GetTempPath(), "nanoleaf-ui-tests", Guid.NewGuid().ToString("N"));
                 string exe = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ClientTests).Assembly.CodeBase).LocalPath), "ServiceStart.exe");
                 bool mono = Type.GetType("Mono.Runtime") != null;
                 var start = new ProcessStartInfo(mono ? "mono" : exe, mono ? $"\"{exe}\"" : string.Empty)
@@ -223,7 +211,7 @@ namespace ViewModel.Tests
         [Fact]
         public async Task WithoutTheServiceTheClientGivesEmptyAnswers()
         {
-            Environment.SetEnvironmentVariable(NanoleafHttpClient.ServiceUrlSetting, $"http://127.0.0.1:{FreePort()}/");
+            Environment.SetEnvironmentVariable(NanoleafHttpClient.ServiceUrlSetting, $"http://127.0.0.1:{FreePorts.Tcp()}/");
             Assert.Equal(string.Empty, _client.GetController().DeviceID);
             Assert.Equal(NanoleafStatus.NoStatus, await _client.QueryStatus());
             Assert.False(await _client.Discover());
