@@ -1,9 +1,11 @@
-// Stand-in for the host app's UI framework Ixtelin.Synapse3.Common: the UI device record, the application settings,
-// the utility functions and the lighting hub client that the plug-in's controls call.
+// Stand-in for the host app's UI framework Ixtelin.Synapse3.Common: the UI device record, the application settings
+// (the plugged devices as the service start's host/devices gives them), the utility functions and the lighting hub
+// client that the plug-in's controls call.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
@@ -11,6 +13,7 @@ using System.Windows.Shapes;
 using Contract;
 using Contract.Common;
 using Contract.LightingEffectsLib;
+using Newtonsoft.Json;
 
 namespace Ixtelin.Synapse3.Common
 {
@@ -48,7 +51,36 @@ namespace Ixtelin.Synapse3.Common
         public DeviceInfo CurrentDevice { get; set; }
         public bool IsBasicMode { get; set; }
         public Profile ActiveProfile { get; set; }
-        public ObservableCollection<DeviceInfo> PlugedDevices { get; } = new ObservableCollection<DeviceInfo>();
+        private readonly ObservableCollection<DeviceInfo> _plugedDevices = new ObservableCollection<DeviceInfo>();
+
+        /// <summary>The devices the host service has connected, brought up to date from its host/devices answer (at
+        /// NANOLEAF_SERVICE_URL) each time the list is asked for: what is new is added, what is gone removed, by handle.
+        /// Unchanged while the service does not answer.</summary>
+        public ObservableCollection<DeviceInfo> PlugedDevices
+        {
+            get
+            {
+                List<DeviceInfo> connected;
+                try
+                {
+                    using (var web = new WebClient())
+                        connected = JsonConvert.DeserializeObject<List<DeviceInfo>>(web.DownloadString(
+                            (Environment.GetEnvironmentVariable("NANOLEAF_SERVICE_URL") ?? "http://localhost:54235/") + "host/devices"));
+                }
+                catch (WebException)
+                {
+                    return _plugedDevices;
+                }
+                lock (_plugedDevices)
+                {
+                    foreach (var gone in _plugedDevices.Where(d => connected.All(c => c.Handle != d.Handle)).ToList())
+                        _plugedDevices.Remove(gone);
+                    foreach (var added in connected.Where(c => _plugedDevices.All(d => d.Handle != c.Handle)))
+                        _plugedDevices.Add(added);
+                }
+                return _plugedDevices;
+            }
+        }
         public string CurrentCulture { get; set; } = "en-US";
         /// <summary>The host's string tables (key → text) for English and for the current other language.</summary>
         public IEnumerable<KeyValuePair<string, string>> EnglishDictionary { get; set; } = new Dictionary<string, string> { { "NANOLEAF", "NANOLEAF" } };

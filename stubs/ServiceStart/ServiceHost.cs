@@ -1,12 +1,14 @@
 // Stand-in for the service host's part: builds the SimpleInjector container as the host does (host stand-ins,
 // NanoleafPackage.RegisterServices, Verify), creates the registry key the installer creates, raises the host's
 // "user settings loaded" event and serves the Web API (api/{controller}/{action}) and SignalR (signalr/...) on a
-// loopback URL, bridging System.Net.HttpListener to System.Web.Http's HttpServer.
+// loopback URL, bridging System.Net.HttpListener to System.Web.Http's HttpServer, and the host's connected devices
+// (host/devices) for the host UI stand-in.
 using System;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web.Http;
@@ -30,6 +32,7 @@ using Contract.UISettingsLib;
 using Microsoft.AspNet.SignalR;
 using Microsoft.AspNet.SignalR.Infrastructure;
 using Microsoft.Win32;
+using Newtonsoft.Json;
 using NanoleafLib;
 using NanoleafLib.Hub;
 using SimpleInjector;
@@ -139,6 +142,16 @@ namespace ServiceStart
                 if (path[0] == "signalr")
                 {
                     await _hubs.ProcessRequest(context, path.Last());
+                    return;
+                }
+                if (string.Join("/", path) == "host/devices")
+                {
+                    // The host's connected devices, which its UI keeps as the plugged-device list.
+                    var devices = Container.GetInstance<IThreadSafeList<ConnectedDevice>>().List.Select(d => d.Device);
+                    byte[] json = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(devices));
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(json, 0, json.Length);
+                    context.Response.Close();
                     return;
                 }
 

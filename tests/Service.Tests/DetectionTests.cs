@@ -52,7 +52,7 @@ namespace Service.Tests
         }
 
         [Fact]
-        public void AForgottenTokenUnpairsAndPairingEndsOnAnIncompatibleModelOrTimeOver()
+        public void AForgottenTokenUnpairsAndPairingEndsOnAnIncompatibleModelOrTimeOverWithARetryOfTheSameController()
         {
             using (var rig = new Rig())
             {
@@ -67,13 +67,16 @@ namespace Service.Tests
                 rig.Statuses.Clear();
                 Assert.Equal("false", rig.Put("putfindcontroller?ip=127.0.0.1"));
                 Assert.True(rig.Saw(NanoleafStatus.PairFailed, 6000));
+                rig.Device.PairingMode = true;
+                Assert.Equal("true", rig.Put("putpair"));
+                Assert.True(rig.Get<INanoDeviceDetection>().GetController(out _));
             }
 
             using (var rig = new Rig(model: "NL30"))
             {
                 rig.Device.PairingMode = true;
                 Assert.Equal("false", rig.Put("putfindcontroller?ip=127.0.0.1"));
-                Assert.True(rig.Saw(NanoleafStatus.Incompatible));
+                Assert.True(SawInOrder(rig, NanoleafStatus.Incompatible, NanoleafStatus.PairFailed));
                 Assert.Equal(System.Net.HttpStatusCode.InternalServerError, rig.Call("GET", "getcontroller").Item1);
             }
         }

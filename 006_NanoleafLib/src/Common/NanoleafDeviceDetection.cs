@@ -141,6 +141,9 @@ namespace NanoleafLib.Common
                 return false;
             }
             var controller = new Contract.NanoleafLib.Controller { Location = $"http://{address}:{_controllerPort}" };
+            // The controller tried at this address is the one a retry (PairController()) pairs again.
+            lock (_sync)
+                _discovered = controller;
             return Pair(controller);
         }
 
@@ -205,7 +208,10 @@ namespace NanoleafLib.Common
             uint pid = info == null ? 0 : PidOf((string)info["model"]);
             if (pid == 0)
             {
-                StatusChangedSR(info == null ? NanoleafStatus.PairFailed : NanoleafStatus.Incompatible);
+                // A model this plug-in does not drive ends the pairing as a failed one does.
+                if (info != null)
+                    StatusChangedSR(NanoleafStatus.Incompatible);
+                StatusChangedSR(NanoleafStatus.PairFailed);
                 return false;
             }
 
