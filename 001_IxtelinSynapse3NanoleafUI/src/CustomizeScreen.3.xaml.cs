@@ -88,7 +88,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 }
                 else if (this.getSetObjIBaseModel.GetType() == typeof(LaunchProgramsModel))
                 {
-                    if (objButton.AssignmentValue != ((LaunchProgramsModel)this.getSetObjIBaseModel).ProgramPath || objButton.AssignmentValue != ((LaunchProgramsModel)this.getSetObjIBaseModel).SiteAddress)
+                    if (objButton.AssignmentValue != (((LaunchProgramsModel)this.getSetObjIBaseModel).SelectedProgram ? ((LaunchProgramsModel)this.getSetObjIBaseModel).ProgramPath : ((LaunchProgramsModel)this.getSetObjIBaseModel).SiteAddress))
                         isChange = true;
                 }
                 else if (this.getSetObjIBaseModel.GetType() == typeof(MultimediaModel))

@@ -62,9 +62,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
             // Find Mapping for the src key
             IEnumerable<Mapping> itemMappings = new List<Mapping>();
             // Scroll wheels and the touchpad are matched on DKMInput against their hardware key
-            // names. Every other button is matched when its ButtonKey contains the decimal text of
-            // IDInput.ID. That is a substring test, so "Key12" matches IDs 1, 2 and 12, and list
-            // order decides which comes first.
+            // names. Every other button is matched when its ButtonKey is "Panel_" and IDInput.ID,
+            // the name the top view gives each panel.
             if (objButtonModel.ButtonKey == UtilityFunctions.GetStringValue(ButtonKeyType.ScrollUp))
               itemMappings = objKeyMappingList.MappingList.Where(p => p.DKMInput.ToString() == UtilityFunctions.GetStringValue(HardwareKeyType.ScrollUp));
             else if (objButtonModel.ButtonKey == UtilityFunctions.GetStringValue(ButtonKeyType.ScrollDown))
@@ -76,7 +75,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
             else if (objButtonModel.ButtonKey == UtilityFunctions.GetStringValue(ButtonKeyType.Touchpad))
               itemMappings = objKeyMappingList.MappingList.Where(p => p.DKMInput.ToString() == UtilityFunctions.GetStringValue(HardwareKeyType.Pad));
             else
-              itemMappings = objKeyMappingList.MappingList.Where(p => objButtonModel.ButtonKey.Contains(Convert.ToString(p.IDInput.ID)));
+              itemMappings = objKeyMappingList.MappingList.Where(p => objButtonModel.ButtonKey == "Panel_" + p.IDInput.ID);
 
             // The first match is the default template for the clone below. In single mode it can
             // be either layer's mapping, whichever the service listed first.
@@ -122,7 +121,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 else if (objButtonModel.ButtonKey == UtilityFunctions.GetStringValue(ButtonKeyType.Touchpad))
                     index = _defaultMappings.MappingList.FindIndex(p => p.DKMInput.ToString() == UtilityFunctions.GetStringValue(HardwareKeyType.Pad));
                 else
-                    index = _defaultMappings.MappingList.FindIndex(x => objButtonModel.ButtonKey.Contains(Convert.ToString(x.IDInput.ID)));
+                    index = _defaultMappings.MappingList.FindIndex(x => objButtonModel.ButtonKey == "Panel_" + x.IDInput.ID);
 
                 // When a default entry is found, it replaces the clone outright, and objMapping
                 // then refers to the entry inside _defaultMappings. IsHyperShift, set further
@@ -133,10 +132,14 @@ namespace Ixtelin.Synapse3.NanoleafUI
             }
             else if (getSetObjIBaseModel.GetType() == typeof(SwitchProfileModel))
             {
-                // AssignmentValue is not set in this branch, so the button keeps its previous
-                // value text.
                 objButtonModel.Assignment = UtilityFunctions.GetStringValue(AssignmentType.SwitchProfile);
                 objButtonModel.IsMapped = true;
+                // The text the button shows after a reload: the target profile's name for a direct
+                // switch, the action's name for navigation.
+                objButtonModel.AssignmentValue = ((SwitchProfileModel)getSetObjIBaseModel).SelectedProfileAction == InterDevice_ProfileNavigationAssignment.SwitchProfileandLightbar
+                    ? ((SwitchProfileModel)getSetObjIBaseModel).SelectedProfile?.Name
+                    : UtilityFunctions.GetLocalizedValue(((SwitchProfileModel)getSetObjIBaseModel).SelectedProfileAction);
+                UpdateAssignmentBinding(objButtonModel);
 
                 // IndependentLighting stays the group for Toggle, Cycle, Next, Previous and
                 // unknown actions. Only SwitchProfileandLightbar replaces it.
@@ -788,7 +791,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                     }
                     else
                     {
-                        objMappinglocal = objKeyMappingList.MappingList.Where(p => objButtonModel.ButtonKey.Contains(Convert.ToString(p.IDInput.ID)) && p.IsHyperShift == true);
+                        objMappinglocal = objKeyMappingList.MappingList.Where(p => objButtonModel.ButtonKey == "Panel_" + p.IDInput.ID && p.IsHyperShift == true);
                         // Ordinary keys return to KeyboardFunction instead of Disable, so the
                         // default key group restored below takes effect.
                         objMappinglocal.FirstOrDefault().MappingGroup = MappingGroup.KeyboardFunction;
@@ -828,7 +831,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                     else if (objButtonModel.ButtonKey == UtilityFunctions.GetStringValue(ButtonKeyType.Touchpad))
                         objMappinglocal = objKeyMappingList.MappingList.Where(p => p.DKMInput.ToString() == UtilityFunctions.GetStringValue(HardwareKeyType.Pad) && p.IsHyperShift == true);
                     else
-                        objMappinglocal = objKeyMappingList.MappingList.Where(p => objButtonModel.ButtonKey.Contains(Convert.ToString(p.IDInput.ID)) && p.IsHyperShift == true);
+                        objMappinglocal = objKeyMappingList.MappingList.Where(p => objButtonModel.ButtonKey == "Panel_" + p.IDInput.ID && p.IsHyperShift == true);
 
                     // With no HyperShift-layer entry for this key, the same one-item batch is sent
                     // again with IsHyperShift set, which creates that layer's entry.

@@ -95,13 +95,14 @@ namespace Ixtelin.Synapse3.NanoleafUI
                             index = _defaultMappings.MappingList.FindIndex(
                                 o => o.DKMInput == objMapping.DKMInput);
 
+                        string defaultAssignmentValue = null;
                         if (index >= 0)
                         {
-                            // The default text is used only when it is not empty, so an empty
-                            // default never clears the text already on the button.
-                            string assignmentValue = _keyHelper.GetAssignmentText(_defaultMappings.MappingList[index]);
-                            if (!string.IsNullOrEmpty(assignmentValue))
-                                objButton.FirstOrDefault().DefaultValue = assignmentValue;
+                            // The default text is used only when it is not empty; an empty one
+                            // leaves the Disable text set below.
+                            defaultAssignmentValue = _keyHelper.GetAssignmentText(_defaultMappings.MappingList[index]);
+                            if (!string.IsNullOrEmpty(defaultAssignmentValue))
+                                objButton.FirstOrDefault().DefaultValue = defaultAssignmentValue;
 
                         }
 
@@ -109,8 +110,9 @@ namespace Ixtelin.Synapse3.NanoleafUI
                         // FunctionList again, and each scan sees the IsSelected values as they are
                         // at that moment.
                         IEnumerable<AssignmentFunctions> objFunctions = objButton.FirstOrDefault().FunctionList.Where(o => o.FunctionKey == "DISABLE");
-                        // Default Assignment text setting for disable to display it on buttons when there is no mapping
-                        objButton.FirstOrDefault().DefaultValue = UtilityFunctions.GetLocalizedValue(DisableAssignmentType.DISABLE);
+                        // Default Assignment text setting for disable to display it on buttons when there is no default mapping text
+                        if (string.IsNullOrEmpty(defaultAssignmentValue))
+                            objButton.FirstOrDefault().DefaultValue = UtilityFunctions.GetLocalizedValue(DisableAssignmentType.DISABLE);
 
                         // Default configuration: the button is changed only if it offers a DISABLE
                         // function. Otherwise it keeps what the refresh left on it.

@@ -84,10 +84,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 }
                 else
                 {
-                    // The first mapping whose input ID, as text, appears anywhere inside the
-                    // button key is used. The order of MappingList therefore decides ties between
-                    // IDs that are substrings of one another.
-                    index = this._defaultMappings.MappingList.FindIndex(x => objbtn.ButtonKey.Contains(Convert.ToString(x.IDInput.ID)));
+                    // The default mapping of the panel the button key names is used.
+                    index = this._defaultMappings.MappingList.FindIndex(x => objbtn.ButtonKey == "Panel_" + x.IDInput.ID);
                     if (index >= 0)
                     {
                         // Lower-casing first is needed because ToTitleCase leaves all-caps words

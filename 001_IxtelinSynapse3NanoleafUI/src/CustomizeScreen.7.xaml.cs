@@ -72,7 +72,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 else if (objButtonModel.ButtonKey == Ixtelin.Synapse3.Common.UtilityFunctions.GetStringValue(ButtonKeyType.THUMB_TOP))
                     objtempMap = objKeyMappingList.MappingList.Where(p => p.DKMInput.ToString() == UtilityFunctions.GetStringValue(HardwareKeyType.THUMB_TOP));
                 else
-                    objtempMap = objKeyMappingList.MappingList.Where(p => objButtonModel.ButtonKey.Contains(System.Convert.ToString(p.IDInput.ID)));
+                    objtempMap = objKeyMappingList.MappingList.Where(p => objButtonModel.ButtonKey == "Panel_" + p.IDInput.ID);
                 var objMap = objtempMap.FirstOrDefault();
 
                 // In dual mode a HyperShift mapping for the same input comes before the plain one.
@@ -241,9 +241,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
                 //To maintain the highlight after exiting the changes
                 String functionName = "";
-                // This check compares the raw assignment with the upper-cased resource, so it
-                // matches only when the assignment is stored in upper case.
-                if (objButton.Assignment == Application.Current.TryFindResource("assignmentTypeKeyboard").ToString().ToUpper())
+                // Compared in upper case, like the highlight check above.
+                if (objButton.Assignment.ToUpper() == Application.Current.TryFindResource("assignmentTypeKeyboard").ToString().ToUpper())
                     functionName = Application.Current.TryFindResource("Function_DEFAULT").ToString().ToUpper();
                 else
                     functionName = objButton.Assignment;
@@ -466,9 +465,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
         /// <param name="e"></param>
         private void ButtonAssignmentContent_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            // This throws if no assignment is being edited, because getSetObjIBaseModel is null
-            // then.
-            if ((getSetObjIBaseModel.GetType() == typeof(Model.KeyboardFunctionModel)) && (ButtonAssignmentContent.Content.GetType() == typeof(ButtonAssignment.KeyboardFunction)))
+            // Nothing is focused while no assignment is being edited (getSetObjIBaseModel null).
+            if ((getSetObjIBaseModel?.GetType() == typeof(Model.KeyboardFunctionModel)) && (ButtonAssignmentContent.Content.GetType() == typeof(ButtonAssignment.KeyboardFunction)))
             {
                 ((ButtonAssignment.KeyboardFunction)ButtonAssignmentContent.Content).SetFocus();
             }
@@ -543,11 +541,11 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 return string.Empty;
 
             Contract.MappingsLib.Mapping objMap = null;
-            // The first mapping whose input ID appears inside the button key is used. If none
-            // matches, null is passed to GetAssignmentText.
+            // The mapping of the panel the button key names is used. If none matches, null is
+            // passed to GetAssignmentText.
             foreach (Contract.MappingsLib.Mapping map in objKeyMappingList.MappingList)
             {
-                if (objButton.ButtonKey.Contains(System.Convert.ToString(map.IDInput.ID)))
+                if (objButton.ButtonKey == "Panel_" + map.IDInput.ID)
                 {
                     objMap = map;
                     break;

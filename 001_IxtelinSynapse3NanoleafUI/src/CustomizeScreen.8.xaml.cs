@@ -29,11 +29,12 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
             // Assignment fields are pipe separated: index 0 is the macro name, index 1 the
             // playback option id, index 3 an optional repeat count. A non-empty assignment must
-            // hold at least two fields or index 1 throws.
+            // hold at least two fields or index 1 throws. A saved macro that is no longer
+            // available is treated like no saved assignment.
             var assignmentMacroValue = assignment.Split('|');
             MacrosConfigrationModel tmpModel = new MacrosConfigrationModel();
             tmpModel.AvailableMacros = objMacroClient.GetAllNameAndIdOnly();
-            if (assignment != string.Empty)
+            if (assignment != string.Empty && tmpModel.AvailableMacros.Any(P => P.Name == assignmentMacroValue[0]))
             {
                 var availMacros = tmpModel.AvailableMacros.Where(P => P.Name == assignmentMacroValue[0]);
                 // Evaluated lazily, so the Int16 conversion only runs when the non-advanced branch
@@ -43,8 +44,6 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 if (assignmentMacroValue.Length > 3)
                 tmpModel.RepeatCount = Convert.ToInt16(assignmentMacroValue[3]);
                 UpdateMacroPaybackSettings(availMacros.FirstOrDefault(), tmpModel.PlaybackOptions);
-                // Throws if the saved macro name matches no available macro, since FirstOrDefault
-                // then yields null.
                 if (availMacros.FirstOrDefault().Type != MacroType.Advanced)
                     tmpModel.SelectedPlybackOption = poMacros.FirstOrDefault();
                 else

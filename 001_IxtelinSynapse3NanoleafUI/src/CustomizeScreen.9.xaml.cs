@@ -231,9 +231,10 @@ namespace Ixtelin.Synapse3.NanoleafUI
                     }
 
                     this.UIBORDER.Child = control;
-                    // Apply is shown again here even in the hidden-border case above, which had
-                    // just hidden it.
-                    this.BtnApply.Visibility = Visibility.Visible;
+                    // Apply is shown only with a control; the hidden-border case above keeps it
+                    // hidden.
+                    if (control != null)
+                        this.BtnApply.Visibility = Visibility.Visible;
                     // Views name their title element either "Title" or "title", so both lookups
                     // are tried.
                     TextBlock textBlock = this.UIBORDER.FindName("Title") as TextBlock;

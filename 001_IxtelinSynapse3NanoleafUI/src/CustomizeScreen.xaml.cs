@@ -144,8 +144,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
                         if (!string.IsNullOrEmpty(ButtonAssignmentContent.Content?.ToString()))
                         {
                             // Only the keyboard-function view records keys; for any other
-                            // assignment content the key-up is ignored and the timer keeps
-                            // running.
+                            // assignment content the key-up is ignored and the timer stops at
+                            // its first tick.
                             if (ButtonAssignmentContent.Content.GetType() ==
                                 typeof(Ixtelin.Synapse3.ButtonAssignment.KeyboardFunction))
                             {
@@ -287,9 +287,9 @@ namespace Ixtelin.Synapse3.NanoleafUI
                     {
                     pressedKeyName = keyName;
                 }
-                    // originalCombination holds only the last key's own name, without prefixes;
-                    // key-up writes this value, while the timer writes the fuller pressedKeyName.
-                    originalCombination = keyName;
+                    // Key-up writes originalCombination, the timer pressedKeyName: both hold the
+                    // key with the modifiers held.
+                    originalCombination = pressedKeyName;
                     // The 70 ms timer is created only once per key sequence. Repeated key-down
                     // events while a key is held do not restart it, so the combination shown is
                     // the one present when it fires, unless key-up stops it first.
@@ -327,13 +327,11 @@ namespace Ixtelin.Synapse3.NanoleafUI
                                     EnableCancelSaveButton();
                                 }
                             }
-
-                            // The timer fires at most once. It is torn down after the first tick
-                            // that finds the keyboard-function view.
-                            StopKeyDownTimer();
                         }
                     }
 
+                    // The timer fires at most once, whatever view the assignment panel shows.
+                    StopKeyDownTimer();
                 }
             }));
         }

@@ -143,6 +143,11 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
         private void MainControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // Unloading detached the profile handler; removing before adding keeps one of each
+            // however often the control is loaded.
+            _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
+            _viewModel.PropertyChanged += ViewModel_PropertyChanged;
+            lightingProfileDropDown.ReloadProfiles -= ReloadProfiles;
             lightingProfileDropDown.ReloadProfiles += ReloadProfiles;
         }
 

@@ -76,8 +76,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
         /// </summary>
         public override void OnPluginStop()
         {
-            // After stop, GetDispatcher throws a NullReferenceException and OnPluginStart would
-            // fail too; GetCustomizeView returns null.
+            // After stop, GetDispatcher gives the application's dispatcher, OnPluginStart would
+            // fail and GetCustomizeView returns null.
             _Panel = null;
             
             base.OnPluginStop();
@@ -92,7 +92,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
         public Dispatcher GetDispatcher()
         {
             // Callers use this to marshal work onto the panel's UI thread.
-            return _Panel.Dispatcher;
+            return _Panel?.Dispatcher ?? System.Windows.Application.Current?.Dispatcher;
         }
     }
 }
