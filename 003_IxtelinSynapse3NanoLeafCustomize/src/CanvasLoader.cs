@@ -82,16 +82,16 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
 
         private void RecalculatePanelsWidthAndHeight()
         {
-            //To resize the panles when upper/lower limit of canvas is crossed
+            //To resize the panles when upper/lower limit of canvas is crossed; the margins are not scaled
             if (_resizeFactor != RESIZE_FACTOR)
             {
-                _panelsTotalWidth = _panelsTotalWidth / _resizeFactor;
-                _panelsTotalHeight = _panelsTotalHeight / _resizeFactor;
+                _panelsTotalWidth = (_panelsTotalWidth - _totalBorderMarginAlongWidth) / _resizeFactor + _totalBorderMarginAlongWidth;
+                _panelsTotalHeight = (_panelsTotalHeight - _totalBorderMarginAlongHeight) / _resizeFactor + _totalBorderMarginAlongHeight;
             }
         }
 
         /// <summary>
-        /// A factor above 1 shrinks the layout, and the axis that overflows more decides it.
+        /// A factor above 1 shrinks the layout, and the axis with the larger ratio decides it.
         /// Margins are left out because they are never scaled. Width 458 into 300 with an 8 margin
         /// gives 458/292, about 1.57.
         /// </summary>
@@ -100,12 +100,12 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
             //If new Panel's dimensions to be equal to canvas Dimensions
             if (_panelsTotalWidth > _topViewModel.CanvasWidth || _panelsTotalHeight > _topViewModel.CanvasHeight)
             {
-                double widthRemainder = _panelsTotalWidth - _topViewModel.CanvasWidth;
-                double heightRemainder = _panelsTotalHeight - _topViewModel.CanvasHeight;
-                if (widthRemainder >= heightRemainder)
-                    _resizeFactor = _panelsTotalWidth / (_topViewModel.CanvasWidth - _totalBorderMarginAlongWidth);
+                double widthRatio = _panelsTotalWidth / (_topViewModel.CanvasWidth - _totalBorderMarginAlongWidth);
+                double heightRatio = _panelsTotalHeight / (_topViewModel.CanvasHeight - _totalBorderMarginAlongHeight);
+                if (widthRatio >= heightRatio)
+                    _resizeFactor = widthRatio;
                 else
-                    _resizeFactor = _panelsTotalHeight / (_topViewModel.CanvasHeight - _totalBorderMarginAlongHeight);
+                    _resizeFactor = heightRatio;
             }
             else
                 _resizeFactor = RESIZE_FACTOR;

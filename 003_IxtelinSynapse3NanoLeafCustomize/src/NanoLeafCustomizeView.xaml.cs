@@ -306,10 +306,12 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
                                         KeyAssignmentValue.Visibility = Visibility.Visible;
                                         // For a disabled button, text is written only when it
                                         // holds a Hypershift or Disable assignment. For any other
-                                        // model the loop moves on and the blocks keep whatever
-                                        // text they already had.
+                                        // model the blocks are hidden again and the loop moves on.
                                         if (!((btn.ButtonAssignmentModel is HypershiftModel) || (btn.ButtonAssignmentModel is DisableModel)))
+                                        {
+                                            KeyValue.Visibility = KeyAssignment.Visibility = KeyAssignmentValue.Visibility = Visibility.Hidden;
                                             continue;
+                                        }
 
                                         KeyValue.Text = btn.ButtonKey?.ToUpper();
 
@@ -417,7 +419,7 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
 
         public void SetIsFromMacro(Boolean isFromMacro, Object datacontext)
         {
-            ((NanoleafViewModel)datacontext).NanoleafModel.IsFromMacro = true;
+            ((NanoleafViewModel)datacontext).NanoleafModel.IsFromMacro = isFromMacro;
         }
 
         public void SetMacroName(string macroName)
@@ -473,7 +475,6 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
 
         public bool GetIsFromMacro(object datacontext)
         {
-            ((NanoleafViewModel)datacontext).NanoleafModel.IsFromMacro = true;
             return ((NanoleafViewModel)datacontext).NanoleafModel.IsFromMacro;
         }
 
