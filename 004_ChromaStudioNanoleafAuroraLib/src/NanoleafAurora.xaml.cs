@@ -37,7 +37,7 @@ namespace ChromaStudio.NanoleafAuroraLib
         Controller _strip;
         private IEnumerable<Path> allDeviceLED_LEDProperty;
         private readonly LightingsHub _lighitngClient;
-        private static CancellationTokenSource _cancellationToken = new CancellationTokenSource();
+        private CancellationTokenSource _cancellationToken = new CancellationTokenSource();
 
         private const int PANEL_WIDTH = 133;
         private const int PANEL_HEIGHT = 115;
@@ -85,6 +85,7 @@ namespace ChromaStudio.NanoleafAuroraLib
 
         private void DeviceUnloaded(object sender, RoutedEventArgs e)
         {
+            UtilityFunctions.ChromaStudioSelectionRectangleSizeChanged -= UtilityFunctionsOnChromaStudioSelectionRectangleSizeChanged;
             if (_cancellationToken != null)
             {
                 _cancellationToken.Cancel();
@@ -95,14 +96,17 @@ namespace ChromaStudio.NanoleafAuroraLib
 
         private void DeviceLoaded(object sender, RoutedEventArgs e)
         {
+            UtilityFunctions.ChromaStudioSelectionRectangleSizeChanged -= UtilityFunctionsOnChromaStudioSelectionRectangleSizeChanged;
+            UtilityFunctions.ChromaStudioSelectionRectangleSizeChanged += UtilityFunctionsOnChromaStudioSelectionRectangleSizeChanged;
             try
             {
                 _cancellationToken = new CancellationTokenSource();
+                var token = _cancellationToken.Token;
                 Task.Factory.StartNew(() =>
                 {
                     Dispatcher.Invoke(async () =>
                     {
-                        await GetFrame(_cancellationToken.Token);
+                        await GetFrame(token);
                     });
                 });
             }
