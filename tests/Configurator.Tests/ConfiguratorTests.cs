@@ -166,6 +166,13 @@ namespace Configurator.Tests
                 rig.Ok<Mappings, Mappings>(canvas, "Set", mappings);
                 ((MappingsChecker)rig.Container.GetInstance<IMappingsChecker>()).MappingsUpdated(0);
                 Assert.Equal("11,22", Ids(((Mappings)rig.SentMappings.Last()).MappingList));
+
+                // An event about the controller's own handle resends to it too.
+                rig.Ok<Mappings, Mappings>(canvas, "Set", mappings);
+                var sent = rig.SentMappings.Count;
+                ((MappingsChecker)rig.Container.GetInstance<IMappingsChecker>()).MappingsUpdated(canvas.Handle);
+                Assert.Equal(sent + 1, rig.SentMappings.Count);
+                Assert.Equal(canvas.Handle, ((Mappings)rig.SentMappings.Last()).Device.Handle);
             }
         }
 

@@ -210,8 +210,8 @@ namespace NanoleafLib.Configurator
         }
 
         /// <summary>
-        /// The delete result is only logged; the first remaining profile of the same device is then
-        /// made current and decides the return value.
+        /// A failed delete returns false; otherwise the first remaining profile of the same device
+        /// is made current and decides the return value.
         /// </summary>
         public bool Delete(Contract.Common.Profile item)
         {
@@ -220,6 +220,7 @@ namespace NanoleafLib.Configurator
                 if (!_profileResolver.Delete(item))
                 {
                     _logger.Error($"Failed to delete using data _profileResolver: {item}");
+                    return false;
                 }
 
                 Contract.Common.Profile profile = new Contract.Common.Profile();

@@ -266,11 +266,11 @@ namespace NanoleafLib.Configurator
         {
             if (_profileResolver != null)
             {
-                // A failed delete is only logged; the method still goes on to pick a new active
-                // profile.
+                // A failed delete returns false; no new active profile is picked.
                 if (!_profileResolver.Delete(item))
                 {
                     _logger.Error($"Failed to delete using data _profileResolver: {item}");
+                    return false;
                 }
                 Contract.Common.Profile profile = new Contract.Common.Profile();
                 profile.Device = item.Device;

@@ -103,9 +103,9 @@ namespace NanoleafLib.Configurator
             // only mentions the resolver.
             if (_mappingResolver != null && _cbManager != null)
             {
-                // Reads item.MappingList before the null check below, so a null item throws here
-                // rather than returning true.
-                _cbManager.Register(item.MappingList);
+                // A null item registers nothing and returns true, like the other setters.
+                if (item != null)
+                    _cbManager.Register(item.MappingList);
                 if (item != null && !_mappingResolver.Set(item))
                 {
                     _logger.Error($"Failed to set using device _mappingResolver: {item}");

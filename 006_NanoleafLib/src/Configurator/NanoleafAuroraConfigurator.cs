@@ -50,9 +50,12 @@ namespace NanoleafLib.Configurator
                     int count = 0;
                     bool profileCount = _dataImpl?.Count(item.Device, ref count) ?? false;
                     // If the profile count itself cannot be read, the method stops here and
-                    // reports success, because result is still true.
+                    // reports failure.
                     if (!profileCount)
+                    {
+                        result = false;
                         break;
+                    }
                     if (count <= 0)
                     {
                         Contract.Common.Profile defaultProfile = new Contract.Common.Profile { Device = item.Device };
@@ -147,8 +150,9 @@ namespace NanoleafLib.Configurator
             bool result = false;
             if (_dataImpl != null)
                 result = _dataImpl.Delete(item);
+            // The push to the device follows, but the delete alone decides the returned value.
             if (_p2d != null)
-                result = _p2d.SetActiveProfileToDevice(item.Device);
+                _p2d.SetActiveProfileToDevice(item.Device);
             return result;
         }
 

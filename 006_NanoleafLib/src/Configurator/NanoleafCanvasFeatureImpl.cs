@@ -191,9 +191,8 @@ namespace NanoleafLib.Configurator
             }
             if (_p2d != null)
             {
-                // Unlike Add and Set, the delete result is overwritten, so only the push to the
-                // device decides the returned value.
-                sent = _p2d.SetActiveProfileToDevice(item.Device);
+                // The push to the device follows, but the delete alone decides the returned value.
+                _p2d.SetActiveProfileToDevice(item.Device);
             }
             return sent;
         }
@@ -292,7 +291,7 @@ namespace NanoleafLib.Configurator
 
         /// <summary>
         /// Resends the stored mappings when the checker reports a change. A handle of 0 means no
-        /// specific device.
+        /// specific device; then the device is found by product id.
         /// </summary>
         private void _checker_MappingsUpdated(long handle)
         {
@@ -300,14 +299,13 @@ namespace NanoleafLib.Configurator
             if (handle != 0)
             {
                 device = Configurator.Devices.FirstOrDefault(d => d.Handle == handle);
-                // A device found by its handle is skipped; only the lookup by product id below
-                // leads to a resend.
-                if (device != null)
+                // A handle of a device this configurator does not hold is not about it.
+                if (device == null)
                 {
                     return;
                 }
             }
-            device = Configurator.Devices.FirstOrDefault(d => d.Product_ID == Configurator.DeviceInstance.Product_ID);
+            device = device ?? Configurator.Devices.FirstOrDefault(d => d.Product_ID == Configurator.DeviceInstance.Product_ID);
             if (device != null)
             {
                 var mappings = new Mappings
