@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 
 namespace Contract.NanoleafLib
 {
@@ -149,7 +150,8 @@ namespace Contract.NanoleafLib
             hash = hash * 87 + PID.GetHashCode();
             hash = hash * 87 + IsControllerLightingEnabled.GetHashCode();
             hash = hash * 87 + PanelSideLenght.GetHashCode();
-            hash = hash * 87 + Panels.GetHashCode();
+            foreach (Panel panel in Panels)
+                hash = hash * 87 + panel.GetHashCode();
             hash = hash * 87 + IsSynapseLightingEnabled.GetHashCode();
             return hash;
         }
@@ -181,7 +183,7 @@ namespace Contract.NanoleafLib
                 (PID.Equals(other.PID)) &&
                 (IsControllerLightingEnabled.Equals(other.IsControllerLightingEnabled)) &&
                 (PanelSideLenght.Equals(other.PanelSideLenght)) &&
-                (Panels.Equals(other.Panels)) &&
+                (Panels.SequenceEqual(other.Panels)) &&
                 (IsSynapseLightingEnabled.Equals(other.IsSynapseLightingEnabled)))
                 return true;
             else

@@ -61,14 +61,10 @@ namespace Contract.NanoleafLib
         CONTROLLER_DISCONNECTED,
         [System.Runtime.Serialization.EnumMember()]
         NETWORK_DISCONNECTED,
-        /// <summary>
-        /// INVALID_FW_VERSION has the same numeric value as NETWORK_DISCONNECTED, so a comparison
-        /// or switch cannot tell the two apart.
-        /// </summary>
         [System.Runtime.Serialization.EnumMember()]
-        INVALID_FW_VERSION = NETWORK_DISCONNECTED,
+        INVALID_FW_VERSION,
         /// <summary>
-        /// LAST is an alias of that same value and marks the end of the range.
+        /// LAST is an alias of INVALID_FW_VERSION's value and marks the end of the range.
         /// </summary>
         [System.Runtime.Serialization.EnumMember()]
         LAST = INVALID_FW_VERSION,
