@@ -265,6 +265,7 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
         public void UnLoad()
         {
             deviceEventsClient.OnProfileChanged -= DeviceEventsClient_OnProfileChanged;
+            deviceEventsClient.OnEventResetOnboardMemChanged -= Dec_OnEventResetOnboardMemChanged;
 
             if (detectionViewModel != null)
             {
@@ -499,7 +500,9 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
                 using (ProfileControllerClient profileController = new ProfileControllerClient())
                 {
                     // Both the device profile name and the local display name are changed before
-                    // the service call, so the list sorts by the new name.
+                    // the service call, so the list sorts by the new name; a rejected rename puts
+                    // the old name back.
+                    string oldName = nanoLeaflProfileModel.DeviceProfile.Name, oldNameLocal = nanoLeaflProfileModel.ProfileNameLocal;
                     nanoLeaflProfileModel.DeviceProfile.Name = newName;
                     nanoLeaflProfileModel.ProfileNameLocal = newName;
                     if (profileController.Rename(nanoLeaflProfileModel.DeviceProfile))
@@ -513,6 +516,11 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
                                 break;
                             }
                         }
+                    }
+                    else
+                    {
+                        nanoLeaflProfileModel.DeviceProfile.Name = oldName;
+                        nanoLeaflProfileModel.ProfileNameLocal = oldNameLocal;
                     }
                 }
             }
@@ -539,12 +547,13 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
         }
 
         /// <summary>
-        /// Only a reset of the current device's onboard memory reloads the list. The reload is
-        /// marshalled to the UI thread because it changes a bound collection.
+        /// Only a reset of the current device's onboard memory reloads the list; with no current
+        /// device nothing is reloaded. The reload is marshalled to the UI thread because it changes
+        /// a bound collection.
         /// </summary>
         private void Dec_OnEventResetOnboardMemChanged(Device device, bool success)
         {
-            if (device.Product_ID == ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Product_ID)
+            if (device.Product_ID == ApplicationSetting.GetApplicationSettingInstance().CurrentDevice?.Product_ID)
             {
                 Application.Current.Dispatcher.Invoke(() => { ReloadProfiles(); });
             }
