@@ -238,12 +238,8 @@ namespace NanoleafModel
                 if (this.objProfile != value)
                 {
                     var oldValue = this.objProfile;
-                    // The name is copied from the outgoing profile before the swap, so
-                    // ProfileNameLocal ends up holding the previous profile's name, not the new
-                    // one's; it is set on the field and raises no change notification. A null
-                    // current profile throws here, though the constructor always starts with a
-                    // non-null one.
-                    this.profileNameLocal = this.objProfile.Name;
+                    // ProfileNameLocal takes the new profile's name and raises its own change.
+                    this.ProfileNameLocal = value?.Name;
                     this.objProfile = value;
                     OnPropertyChanged("DeviceProfile", oldValue, value);
                 }
