@@ -42,7 +42,6 @@ namespace Ixtelin.Synapse3.NanoleafUI
         private ushort virtualKey;
         private ExtendedKey extendedKey;
         private Modifier modifier;
-        private string originalCombination;
 
         public INanoLeafCustomizeView NanoLeafCustomizeViewControl;
 

@@ -149,11 +149,11 @@ namespace Ixtelin.Synapse3.NanoleafUI
                             if (ButtonAssignmentContent.Content.GetType() ==
                                 typeof(Ixtelin.Synapse3.ButtonAssignment.KeyboardFunction))
                             {
-                                if (!string.IsNullOrEmpty(originalCombination))
+                                if (!string.IsNullOrEmpty(pressedKeyName))
                                 {
                                     if (_keyboardFunctionCommon.IsKeyRecordingSelected())
                                     {
-                                        SetKeyCodeVal(originalCombination);
+                                        SetKeyCodeVal(pressedKeyName);
                                         EnableCancelSaveButton();
                                     }
                                 }
@@ -184,9 +184,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 Keyboard.Focus(btnButtonAssignmentCancel);
                 if (!UtilityFunctions.CheckSpecialKeyPress(e.KeyCode))
                 {
-                // Both strings are reset on every non-special key press, so each press builds its
-                // label from scratch from the modifiers held right now.
-                originalCombination = string.Empty;
+                // The label is reset on every non-special key press, so each press builds it from
+                // scratch from the modifiers held right now.
                 pressedKeyName = string.Empty;
 
                     scanCode = (ushort)e.ScanCode;
@@ -287,9 +286,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
                     {
                     pressedKeyName = keyName;
                 }
-                    // Key-up writes originalCombination, the timer pressedKeyName: both hold the
-                    // key with the modifiers held.
-                    originalCombination = pressedKeyName;
+                    // Key-up and the timer both write pressedKeyName: the key with the modifiers
+                    // held.
                     // The 70 ms timer is created only once per key sequence. Repeated key-down
                     // events while a key is held do not restart it, so the combination shown is
                     // the one present when it fires, unless key-up stops it first.

@@ -164,13 +164,14 @@ namespace Configurator.Tests
                 var mappings = rig.Ok<Mappings, Mappings>(canvas, "Get", Active(canvas));
                 mappings.MappingList.Add(M(99));
                 rig.Ok<Mappings, Mappings>(canvas, "Set", mappings);
-                ((MappingsChecker)rig.Container.GetInstance<IMappingsChecker>()).MappingsUpdated(0);
+                var checker = (MappingsChecker)rig.Container.GetInstance<IMappingsChecker>();
+                checker.MappingsUpdated(0);
                 Assert.Equal("11,22", Ids(((Mappings)rig.SentMappings.Last()).MappingList));
 
                 // An event about the controller's own handle resends to it too.
                 rig.Ok<Mappings, Mappings>(canvas, "Set", mappings);
                 var sent = rig.SentMappings.Count;
-                ((MappingsChecker)rig.Container.GetInstance<IMappingsChecker>()).MappingsUpdated(canvas.Handle);
+                checker.MappingsUpdated(canvas.Handle);
                 Assert.Equal(sent + 1, rig.SentMappings.Count);
                 Assert.Equal(canvas.Handle, ((Mappings)rig.SentMappings.Last()).Device.Handle);
             }
