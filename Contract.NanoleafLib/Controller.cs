@@ -60,7 +60,7 @@ namespace Contract.NanoleafLib
         /// Panel side lenght 
         /// </summary>
         [System.Runtime.Serialization.DataMember(Order = 7)]
-        [DefaultValue((int)0)]
+        [DefaultValue(0)]
         public int PanelSideLenght { get; set; }
 
         /// <summary>

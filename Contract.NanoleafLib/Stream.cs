@@ -71,7 +71,7 @@ namespace Contract.NanoleafLib
 
         #region Helper
         /// <summary>
-        /// With all fields at 0, the hash is ((19 * 87) * 87) * 87 = 12,507,651.
+        /// With all fields at 0, the hash is ((19 * 87) * 87) * 87 = 12,511,557.
         /// </summary>
         public override int GetHashCode()
         {
