@@ -14,13 +14,13 @@ namespace MappingBaseM
 
         public unsafe CMapCtrlM()
         {
-            // The native control block, value-initialised; blt frees it with the same 16 bytes.
+            // The native control block, value-initialised; Release frees it with the same 16 bytes.
             sRSy3_MapCtrl* pRSy3_MapCtrl = (sRSy3_MapCtrl*)Module1.@new(16u);
             *pRSy3_MapCtrl = new sRSy3_MapCtrl();
             this.m_pCtrl = pRSy3_MapCtrl;
         }
 
-        private unsafe void blt()
+        private unsafe void Release()
         {
             sRSy3_MapCtrl* pRSy3_MapCtrl = this.m_pCtrl;
             // A null pointer means nothing was ever allocated or it was already released, so there
@@ -29,11 +29,11 @@ namespace MappingBaseM
             {
                 // Frees the native control block as a fixed 16-byte allocation, so the size passed
                 // here must match how the block was allocated.
-                Module1.delete((void*)pRSy3_MapCtrl, 16u);
+                Module1.delete(pRSy3_MapCtrl, 16u);
             }
-            // The pointer is cleared after freeing so a second Dispose or blt call sees null and
+            // The pointer is cleared after freeing so a second Dispose or Release call sees null and
             // does not free the same block twice.
-            this.m_pCtrl = (sRSy3_MapCtrl*)(void*)IntPtr.Zero;
+            this.m_pCtrl = null;
         }
 
         /// <summary>
@@ -46,17 +46,17 @@ namespace MappingBaseM
         }
 
         protected virtual void Dispose(
-            [MarshalAs(UnmanagedType.U1)] bool A_0)
+            [MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Native memory is only released on an explicit Dispose call; no finalizer here calls
             // Dispose(false), so an undisposed instance keeps its block.
-            if (A_0)
-                this.blt();
+            if (disposing)
+                this.Release();
         }
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize((object)this);
+            GC.SuppressFinalize(this);
         }
     }
 
@@ -86,7 +86,7 @@ namespace MappingBaseM
         protected IProfileCallback m_pIWsCbProfile;
         protected MacroEventDictionary m_pWsMacroEvents;
 
-        private void blu()
+        private void Release()
         {
         }
 
@@ -106,7 +106,7 @@ namespace MappingBaseM
                 // The null check covers a constructor throw, when pDevInst was never assigned and
                 // there is nothing to dispose.
                 if (pDevInst != null)
-                    ((IDisposable)pDevInst).Dispose();
+                    pDevInst.Dispose();
             }
         }
 
@@ -123,7 +123,7 @@ namespace MappingBaseM
             finally
             {
                 if (pDevInst != null)
-                    ((IDisposable)pDevInst).Dispose();
+                    pDevInst.Dispose();
             }
         }
 
@@ -196,15 +196,15 @@ namespace MappingBaseM
 
 
         protected virtual void Dispose(
-            [MarshalAs(UnmanagedType.U1)] bool A_0)
+            [MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
-                this.blu();
+            if (disposing)
+                this.Release();
         }
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize((object)this);
+            GC.SuppressFinalize(this);
         }
     }
 }
