@@ -208,8 +208,7 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
 
         private Controller GetBridge()
         {
-            var _bridge = _nanoleafHttpClient.GetController();
-            return _bridge;
+            return _nanoleafHttpClient.GetController();
         }
 
         /// <summary>

@@ -81,7 +81,6 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
             // profile, no panel is restyled.
             if (((NanoleafViewModel)this.DataContext).NanoleafModel.SelectedProfile != null)
             {
-                var objProfile = ((NanoleafViewModel)this.DataContext).NanoleafModel.SelectedProfile;
                 // Dual mode is read from the view model's SelectedProfile, but the buttons come
                 // from NanoleafModel.SelectedProfile. SetSelectedProfile and
                 // SetProfileOnProfileChangeMapping set both to the same instance, and they must
@@ -107,7 +106,7 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
                             // A mapped button gets the mapped rectangle style. Any other button
                             // gets the dual style back, so unmapping also clears an earlier
                             // highlight.
-                            rectElement.Style = btnDetails.IsMapped ? (Style)this.FindResource("CustomizeMappedRectangle") : rectElement.Style = (Style)this.FindResource("CustomizeDualRectangle");
+                            rectElement.Style = btnDetails.IsMapped ? (Style)this.FindResource("CustomizeMappedRectangle") : (Style)this.FindResource("CustomizeDualRectangle");
                         }
 
                         UtilityFunctions.UpdateMappedKeyStyleForSystem(
@@ -357,7 +356,6 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
                         // that is not in it leaves btnDetails null, and nothing further happens.
                         ButtonModel btnDetails = ((NanoleafViewModel)this.DataContext)
                                                         .NanoleafModel.SelectedProfile.GetSetButtonGroup
-                                                        .Select(a => a)
                                                         .FirstOrDefault()
                                                         .ButtonList.Where(u => u.ButtonKey.ToLower() == ButtonAction.Name.ToLower())
                                                         .FirstOrDefault();
