@@ -49,7 +49,7 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
         /// derive the scale from the unscaled totals, then scale. Each call adds tiles to the same
         /// canvas. With no panels, the canvas comes back empty and unsized.
         /// </summary>
-        public Canvas GetCanvasAsync()
+        public Canvas GetCanvas()
         {
             _bridge = GetBridge();
             if (_bridge?.Panels?.Count > 0)
@@ -212,7 +212,7 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
         }
 
         /// <summary>
-        /// Call this after GetCanvasAsync, because one button is made per Grid on the canvas. The
+        /// Call this after GetCanvas, because one button is made per Grid on the canvas. The
         /// first button in the JSON is the template and is removed from the first group. That group
         /// must therefore hold it at index 0.
         /// </summary>

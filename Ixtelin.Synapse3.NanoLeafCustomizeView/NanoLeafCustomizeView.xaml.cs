@@ -38,10 +38,10 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
             // This runs after InitializeComponent so that mainCanvas and the BlockView style
             // exist. The result is used at once as a Canvas, so the layout is in place before
             // Loaded.
-            LoadCanvasAsync();
+            LoadCanvas();
         }
 
-        private void LoadCanvasAsync()
+        private void LoadCanvas()
         {
             TopViewModel topViewModel = new TopViewModel()
             {
@@ -53,7 +53,7 @@ namespace Ixtelin.Synapse3.NanoLeafCustomizeView
             };
 
             _canvasLoader = new CanvasLoader(topViewModel);
-            var canvas = _canvasLoader.GetCanvasAsync();
+            var canvas = _canvasLoader.GetCanvas();
             AddCanvas(canvas);
         }
 
