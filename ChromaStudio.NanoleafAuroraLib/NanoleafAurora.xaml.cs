@@ -199,9 +199,8 @@ namespace ChromaStudio.NanoleafAuroraLib
             width += (40 - modWidth);
             modWidth = height % 40;
             height += (40 - modWidth);
-            double finalWidth, finalHeight;
-            Product_NanoleafAurora.Width = finalWidth = largeRect.Width = width; Width = finalWidth;
-            Product_NanoleafAurora.Height = finalHeight = largeRect.Height = height; Height = finalHeight;
+            Width = Product_NanoleafAurora.Width = largeRect.Width = width;
+            Height = Product_NanoleafAurora.Height = largeRect.Height = height;
         }
 
         private void CheckMinAndMaxRowCol(Contract.NanoleafLib.Panel panel)
@@ -235,8 +234,7 @@ namespace ChromaStudio.NanoleafAuroraLib
             panel.SetValue(LED.Row, row);
             panel.SetValue(LED.Column, col);
             panel.SetValue(LED.TagNumber, tagCounter);
-            Tuple<int, int> rowColValue = Tuple.Create(row, col);
-            rowCol.Add(rowColValue);
+            rowCol.Add(Tuple.Create(row, col));
         }
 
         private void AssignCanvasTopToAllPath(Controller controller)
@@ -699,8 +697,7 @@ namespace ChromaStudio.NanoleafAuroraLib
         {
             var centerX = (rect.Left + rect.Right) / 2;
             var centerY = (rect.Top + rect.Bottom) / 2;
-            var final = new RectangleGeometry { Rect = rect, Transform = new RotateTransform(rotation, centerX, centerY) };
-            return final;
+            return new RectangleGeometry { Rect = rect, Transform = new RotateTransform(rotation, centerX, centerY) };
         }
 
         /// <summary>
