@@ -37,7 +37,7 @@ namespace ChromaStudio.NanoleafAuroraLib
         Controller _strip;
         private IEnumerable<Path> allDeviceLED_LEDProperty;
         private readonly LightingsHub _lighitngClient;
-        private CancellationTokenSource _cancellationToken = new CancellationTokenSource();
+        private CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
 
         private const int PANEL_WIDTH = 133;
         private const int PANEL_HEIGHT = 115;
@@ -86,11 +86,11 @@ namespace ChromaStudio.NanoleafAuroraLib
         private void DeviceUnloaded(object sender, RoutedEventArgs e)
         {
             UtilityFunctions.ChromaStudioSelectionRectangleSizeChanged -= UtilityFunctionsOnChromaStudioSelectionRectangleSizeChanged;
-            if (_cancellationToken != null)
+            if (_cancellationTokenSource != null)
             {
-                _cancellationToken.Cancel();
-                _cancellationToken.Dispose();
-                _cancellationToken = null;
+                _cancellationTokenSource.Cancel();
+                _cancellationTokenSource.Dispose();
+                _cancellationTokenSource = null;
             }
         }
 
@@ -100,8 +100,8 @@ namespace ChromaStudio.NanoleafAuroraLib
             UtilityFunctions.ChromaStudioSelectionRectangleSizeChanged += UtilityFunctionsOnChromaStudioSelectionRectangleSizeChanged;
             try
             {
-                _cancellationToken = new CancellationTokenSource();
-                var token = _cancellationToken.Token;
+                _cancellationTokenSource = new CancellationTokenSource();
+                var token = _cancellationTokenSource.Token;
                 Task.Factory.StartNew(() =>
                 {
                     Dispatcher.Invoke(async () =>
@@ -154,38 +154,38 @@ namespace ChromaStudio.NanoleafAuroraLib
         public void IntializeDevice<T>(int counter,T strip)
         {
             int layoutRow = 1;
-            var strip1 = strip as Controller;
-            _strip = strip1 != null ? strip1.DeepCopy() : null;
-            if (strip1.Panels.Count > 0)
+            var controller = strip as Controller;
+            _strip = controller != null ? controller.DeepCopy() : null;
+            if (controller.Panels.Count > 0)
             {
                 Product_NanoleafAurora.Children.Clear();
-                ConvertPointsToUI(strip1);
+                ConvertPointsToUI(controller);
 
                 Rectangle background = (Rectangle)TryFindResource("backgroundPath");
                 background.Name = "backgroundPath";
                 Product_NanoleafAurora.Children.Add(background);
 
-                for (int i = 0; i < strip1.Panels.Count; i++)
+                for (int i = 0; i < controller.Panels.Count; i++)
                 {
                     Path panel = (Path)TryFindResource("PathPanel");
-                    panel.Name = "PANEL_" + strip1.Panels[i].ID;
-                    Canvas.SetLeft(panel, strip1.Panels[i].X);
-                    Canvas.SetBottom(panel, strip1.Panels[i].Y);
+                    panel.Name = "PANEL_" + controller.Panels[i].ID;
+                    Canvas.SetLeft(panel, controller.Panels[i].X);
+                    Canvas.SetBottom(panel, controller.Panels[i].Y);
 
                     RotateTransform rt = new RotateTransform();
-                    rt.Angle = strip1.Panels[i].O;
+                    rt.Angle = controller.Panels[i].O;
 
                     TransformGroup transform = new TransformGroup();
                     transform.Children.Add(rt);
 
                     panel.RenderTransform = transform;
-                    CheckMinAndMaxRowCol(strip1.Panels[i]);
+                    CheckMinAndMaxRowCol(controller.Panels[i]);
                     Product_NanoleafAurora.Children.Add(panel);
                     layoutRow++;
                 }
                 AssignWidthHeightBasedOnPanels();
                 allDeviceLED_LEDProperty = Product_NanoleafAurora.FindVisualChildren<Path>().Where(c => Convert.ToBoolean(c.GetValue(LED.IsLEDProperty)) && Convert.ToInt16(c.GetValue(LED.TagNumber)) != -1);
-                AssignCanvasTopToAllPath(strip1);
+                AssignCanvasTopToAllPath(controller);
             }
         }
 
