@@ -34,9 +34,9 @@ namespace NanoleafModel
             // assignment file.
             selectedProfile = new NanoleafProfile();
             // Reads the current device from the application settings when the model is built, so a
-            // settings instance with a current device of type Device must exist first; otherwise
-            // the cast or the Name access throws.
-            deviceName = ((Device)ApplicationSetting.GetApplicationSettingInstance().CurrentDevice).Name;
+            // settings instance with a current device must exist first; otherwise the Name access
+            // throws.
+            deviceName = ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Name;
             isButtonListVisible = false;
             isButtonActionVisible = false;
         }
