@@ -116,9 +116,9 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
             ++timeLapse;
             // timeLapse counts one-second ticks, so 60 ticks map to 100 percent: after 30 ticks,
             // 30 / 60 * 100 = 50. The timer stops once the full minute has elapsed.
-            var seconds = timeLapse * 1.0 / 60 * 100;
-            ProgressValue = (int)(seconds);
-            if (seconds >= 100) _timer.Stop();
+            var percent = timeLapse * 1.0 / 60 * 100;
+            ProgressValue = (int)percent;
+            if (percent >= 100) _timer.Stop();
         }
 
         private void NanoleafDetectionViewModel_UIThemeChanged(object arg1, UIThemeChangedEventArgs arg2)
@@ -256,7 +256,7 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
             // error.
             if (string.IsNullOrEmpty(IpAddress) || IpAddress.Equals(EMPTY_IP_ADDRES)) return;
             Status = NanoleafDetectionStatus.SCANNING;
-            _nanoleafClient?.FindController(IpAddress?.ToString());
+            _nanoleafClient?.FindController(IpAddress);
         }
 
         private NanoleafDetectionStatus _status;
