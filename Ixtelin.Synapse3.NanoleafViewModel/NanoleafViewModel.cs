@@ -286,13 +286,13 @@ namespace Ixtelin.Synapse3.NanoleafViewModel
         {
             if (!ApplicationSetting.GetApplicationSettingInstance().IsBasicMode)
             {
-                DeviceInfo devices = ApplicationSetting.GetApplicationSettingInstance().CurrentDevice;
+                DeviceInfo device = ApplicationSetting.GetApplicationSettingInstance().CurrentDevice;
 
                 Application.Current.Dispatcher.Invoke(() => { GetProfileList.Clear(); });
 
-                List<Profile> lstProfiles = profileControllerClient.GetProfilesByDeviceHandle(devices.Handle);
+                List<Profile> lstProfiles = profileControllerClient.GetProfilesByDeviceHandle(device.Handle);
 
-                Profile objActiveProfile = profileControllerClient.GetActiveProfileByDeviceHandle(devices.Handle);
+                Profile objActiveProfile = profileControllerClient.GetActiveProfileByDeviceHandle(device.Handle);
 
                 foreach (Profile profile in lstProfiles)
                 {
