@@ -41,9 +41,8 @@ namespace NanoleafLib.Configurator
             _ledBrightnessResolver =
                 ledBrightnessResolvers.FirstOrDefault(resolver => resolver.Id == device.Product_ID) ??
                 ledBrightnessResolvers.FirstOrDefault(resolver => resolver.Id == 0);
-            // The cast keeps both sides of the null-coalescing operator the same type.
             _mappingResolver =
-                (IDeviceMappingsResolver) mappingResolvers.FirstOrDefault(
+                mappingResolvers.FirstOrDefault(
                     resolver =>
                     resolver.Id == device.Product_ID) ?? mappingResolvers.FirstOrDefault(resolver => resolver.Id == 0);
             // A missing resolver is logged rather than thrown, so construction always succeeds and
