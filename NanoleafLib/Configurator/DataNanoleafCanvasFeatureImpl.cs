@@ -456,18 +456,18 @@ namespace NanoleafLib.Configurator
             if (_mappingResolver != null && _defaultMappingsResolver != null && _checker != null)
             {
                 // Device is read from item before the Get call below, so a null item throws here.
-                Contract.DefaultMappingsLib.DefaultMappings defaultMappingsLib = new Contract.DefaultMappingsLib.DefaultMappings { Device = item.Device };
-                if (!_mappingResolver.Get(ref item) || !_defaultMappingsResolver.Get(ref defaultMappingsLib))
+                Contract.DefaultMappingsLib.DefaultMappings defaultMappings = new Contract.DefaultMappingsLib.DefaultMappings { Device = item.Device };
+                if (!_mappingResolver.Get(ref item) || !_defaultMappingsResolver.Get(ref defaultMappings))
                 {
                     _logger.Error("Failed to get using data _mappingResolver");
                     return false;
                 }
-                List<Mapping> l = item.MappingList;
+                List<Mapping> mappingList = item.MappingList;
                 // ValidateMappings returns false when it had to repair the list. The repaired list
                 // is written back and persisted, while the caller still receives true.
-                if (!_checker.ValidateMappings(item.Device, ref l, defaultMappingsLib.MappingList))
+                if (!_checker.ValidateMappings(item.Device, ref mappingList, defaultMappings.MappingList))
                 {
-                    item.MappingList = l;
+                    item.MappingList = mappingList;
                     if (!Set(item))
                         _logger.Error("Failed to save mappings to storage.");
                 }
@@ -517,16 +517,16 @@ namespace NanoleafLib.Configurator
         {
             if (_mappingResolver != null && _defaultMappingsResolver != null && _checker != null)
             {
-                Contract.DefaultMappingsLib.DefaultMappings defaultMappingsLib = new Contract.DefaultMappingsLib.DefaultMappings { Device = item.Device };
-                if (!_mappingResolver.Get(ref item) || !_defaultMappingsResolver.Get(ref defaultMappingsLib))
+                Contract.DefaultMappingsLib.DefaultMappings defaultMappings = new Contract.DefaultMappingsLib.DefaultMappings { Device = item.Device };
+                if (!_mappingResolver.Get(ref item) || !_defaultMappingsResolver.Get(ref defaultMappings))
                 {
                     _logger.Error("Failed to get using data _mappingResolver");
                     return false;
                 }
-                List<Mapping> l = item.MappingList;
-                if (!_checker.ValidateMappings(item.Device, ref l, defaultMappingsLib.MappingList))
+                List<Mapping> mappingList = item.MappingList;
+                if (!_checker.ValidateMappings(item.Device, ref mappingList, defaultMappings.MappingList))
                 {
-                    item.MappingList = l;
+                    item.MappingList = mappingList;
                     if (!Set(item))
                         _logger.Error("Failed to save mappings to storage.");
                     return true;
