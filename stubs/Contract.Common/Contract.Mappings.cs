@@ -1,5 +1,5 @@
 // Stand-in for the host's older Contract.Mappings: the lighting-carrying mapping and the editor states used by the
-// mouse customize panel (CustomizeScreen.9.xaml.cs).
+// mouse customize panel (CustomizeScreen.MouseAssignmentPanel.cs).
 namespace Contract.Mappings
 {
     public enum MappingState { defaultState, macroState }

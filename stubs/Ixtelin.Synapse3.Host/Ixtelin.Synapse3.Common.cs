@@ -692,7 +692,7 @@ namespace Ixtelin.Synapse3.Common
         }
     }
 
-    // Used by the mouse-assignment panel (CustomizeScreen.9.xaml.cs).
+    // Used by the mouse-assignment panel (CustomizeScreen.MouseAssignmentPanel.cs).
 
     public enum BreadcrumbMsgType { Info }
 
