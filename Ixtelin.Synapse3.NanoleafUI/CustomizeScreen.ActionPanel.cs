@@ -37,7 +37,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
         #endregion
 
-        private void MainControl_PropertyChanged1(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void MacrosConfigurationModel_MacroChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "NewMacro")
             {
@@ -99,7 +99,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
             }
             else if (e.PropertyName == "SelectedMacro")
             {
-                UpdateMacroPaybackSettings(((MacrosConfigrationModel)sender).SelectedMacro, ((MacrosConfigrationModel)sender).PlaybackOptions);
+                UpdateMacroPlaybackSettings(((MacrosConfigrationModel)sender).SelectedMacro, ((MacrosConfigrationModel)sender).PlaybackOptions);
                 // Timeline macros default to the playback option whose Id is 4. Every other macro
                 // type takes the first option in the list. If no option has Id 4, the selection
                 // becomes null.

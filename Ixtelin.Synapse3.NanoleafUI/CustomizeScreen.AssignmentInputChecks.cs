@@ -64,7 +64,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 else if (value.GetType() == typeof(MacrosConfigrationModel))
                 {
                     this.getSetObjIBaseModel = new MacrosConfigrationModel() { PlaybackOptions = ((MacrosConfigrationModel)value).PlaybackOptions, SelectedPlybackOption = ((MacrosConfigrationModel)value).SelectedPlybackOption, SelectedMacro = ((MacrosConfigrationModel)value).SelectedMacro, AvailableMacros = ((MacrosConfigrationModel)value).AvailableMacros, RepeatCount = ((MacrosConfigrationModel)value).RepeatCount };
-                    ((ObservableObjectModel)this.getSetObjIBaseModel).PropertyChanged += this.MainControl_PropertyChanged1;
+                    ((ObservableObjectModel)this.getSetObjIBaseModel).PropertyChanged += this.MacrosConfigurationModel_MacroChanged;
                 }
                 else if (value.GetType() == typeof(LaunchProgramsModel))
                 {
@@ -278,16 +278,16 @@ namespace Ixtelin.Synapse3.NanoleafUI
             else if (ObjInterface.GetType() == typeof(LaunchProgram))
             {
                 // Both paths subscribe so later edits of the path or site address re-run the
-                // completeness check in MainControl_PropertyChanged. Without any assignment the
+                // completeness check in LaunchProgramsModel_PropertyChanged. Without any assignment the
                 // buttons start disabled.
                 if (assignment == string.Empty)
                 {
-                    (this.GetSetObjIBaseModel as LaunchProgramsModel).PropertyChanged += new PropertyChangedEventHandler(this.MainControl_PropertyChanged);
+                    (this.GetSetObjIBaseModel as LaunchProgramsModel).PropertyChanged += new PropertyChangedEventHandler(this.LaunchProgramsModel_PropertyChanged);
                     this.DisableCancelSaveButton();
                 }
                 else
                 {
-                    (this.GetSetObjIBaseModel as LaunchProgramsModel).PropertyChanged += new PropertyChangedEventHandler(this.MainControl_PropertyChanged);
+                    (this.GetSetObjIBaseModel as LaunchProgramsModel).PropertyChanged += new PropertyChangedEventHandler(this.LaunchProgramsModel_PropertyChanged);
                     this.EnableCancelSaveButton();
                 }
             }
@@ -333,7 +333,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
         /// </summary>
         /// <param name="sender">This is sender object</param>
         /// <param name="e">This is pro change event argument</param>
-        private void MainControl_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void LaunchProgramsModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // The assignment is complete when the program option is selected with a non-empty
             // path, or the website option is selected with a non-empty address. A path typed while

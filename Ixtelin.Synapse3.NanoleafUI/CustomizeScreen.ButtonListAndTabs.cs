@@ -50,7 +50,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
             }
         }
 
-        private void RefresButtonGroup(bool isHyperShift)
+        private void RefreshButtonGroup(bool isHyperShift)
         {
             // When no layout text has been loaded, the profile keeps whatever button groups it
             // already had.

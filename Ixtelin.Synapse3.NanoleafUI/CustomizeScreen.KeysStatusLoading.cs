@@ -34,7 +34,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
         {
             // Runs before any mapping is applied, so the mapping values set below are written on
             // top of whatever this refresh leaves on the button groups.
-            RefresButtonGroup(isHyperShift);
+            RefreshButtonGroup(isHyperShift);
             // Only mappings for the requested layer (normal or Hypershift) are applied, so one
             // call never mixes the two layers.
             List<Contract.MappingsLib.Mapping> objMappings = objKeyMappingList.MappingList.Where(o => o.IsHyperShift == isHyperShift).ToList();

@@ -43,7 +43,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 tmpModel.SelectedMacro = availMacros.FirstOrDefault();
                 if (assignmentMacroValue.Length > 3)
                 tmpModel.RepeatCount = Convert.ToInt16(assignmentMacroValue[3]);
-                UpdateMacroPaybackSettings(availMacros.FirstOrDefault(), tmpModel.PlaybackOptions);
+                UpdateMacroPlaybackSettings(availMacros.FirstOrDefault(), tmpModel.PlaybackOptions);
                 if (availMacros.FirstOrDefault().Type != MacroType.Advanced)
                     tmpModel.SelectedPlybackOption = poMacros.FirstOrDefault();
                 else
@@ -55,7 +55,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 // With no saved assignment the first available macro is chosen; an empty macro
                 // list leaves SelectedMacro null.
                 tmpModel.SelectedMacro = tmpModel.AvailableMacros.FirstOrDefault();
-                UpdateMacroPaybackSettings(tmpModel.SelectedMacro, tmpModel.PlaybackOptions);
+                UpdateMacroPlaybackSettings(tmpModel.SelectedMacro, tmpModel.PlaybackOptions);
                 if (tmpModel.SelectedMacro.Type == MacroType.Advanced)
                     tmpModel.SelectedPlybackOption = tmpModel.PlaybackOptions.Where(p => p.Id == 4).FirstOrDefault();
                 else
@@ -75,7 +75,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
         /// Keeps option id 4 present only for advanced macros: added once for advanced, removed for
         /// any other type.
         /// </summary>
-        private void UpdateMacroPaybackSettings(Macro objMacro, ObservableCollection<PlaybackOption> options)
+        private void UpdateMacroPlaybackSettings(Macro objMacro, ObservableCollection<PlaybackOption> options)
         {
             if (objMacro.Type == MacroType.Advanced)
             {
