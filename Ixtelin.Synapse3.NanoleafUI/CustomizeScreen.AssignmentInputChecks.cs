@@ -207,14 +207,14 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 {
                     ListBoxItem item = this.ButtonAssignmentList.ItemContainerGenerator.ContainerFromItem(btn) as ListBoxItem;
                     ListBox listbox = UtilityFunctions.FindVisualChild<ListBox>(item);
-                    foreach (ButtonModel M in listbox.Items)
+                    foreach (ButtonModel button in listbox.Items)
                     {
-                        ListBoxItem item1 = listbox.ItemContainerGenerator.ContainerFromItem(M) as ListBoxItem;
-                        if (((ButtonModel)item1.Content).Assignment == UtilityFunctions.GetStringValue(AssignmentType.KeyCode))
+                        ListBoxItem buttonItem = listbox.ItemContainerGenerator.ContainerFromItem(button) as ListBoxItem;
+                        if (((ButtonModel)buttonItem.Content).Assignment == UtilityFunctions.GetStringValue(AssignmentType.KeyCode))
                         {
-                            item1.Focus();
-                            Keyboard.Focus(item1);
-                            FocusManager.SetFocusedElement(listbox, item1);
+                            buttonItem.Focus();
+                            Keyboard.Focus(buttonItem);
+                            FocusManager.SetFocusedElement(listbox, buttonItem);
                         }
                     }
                 }

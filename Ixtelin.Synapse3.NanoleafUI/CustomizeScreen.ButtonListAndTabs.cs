@@ -61,8 +61,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
             // applied to the pruned list.
             ButtonAssignmentFunctionHelper.HideFunctionBasedOnModulesInstalled(this.objNanoLeafVM.SelectedProfile.GetSetButtonGroup);
 
-            var currectCulture = Thread.CurrentThread.CurrentCulture;
-            var textInfo = currectCulture.TextInfo;
+            var currentCulture = Thread.CurrentThread.CurrentCulture;
+            var textInfo = currentCulture.TextInfo;
             // Only the first group's buttons get visibility rules and default labels; any later
             // groups are left as they are.
             foreach (var objbtn in this.objNanoLeafVM.SelectedProfile.GetSetButtonGroup[0].ButtonList)
@@ -330,8 +330,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
         private void TabItem_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            TabItem seletedTabItem = this.tbPluginSubMenu.SelectedItem as TabItem;
-            Label selectedLabel = (Label)seletedTabItem.Header;
+            TabItem selectedTabItem = this.tbPluginSubMenu.SelectedItem as TabItem;
+            Label selectedLabel = (Label)selectedTabItem.Header;
             Label presentBox = (Label)sender;
 
             // The selected tab keeps its colour; every other tab is dimmed to white at about 30%
@@ -355,8 +355,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
         private void btnLeftMenuShow_Click(object sender, RoutedEventArgs e)
         {
             // Toggles the button list panel and keeps the model flag in step with the panel.
-            bool n_value = ((NanoleafViewModel)this.DataContext).NanoleafModel.IsButtonListVisible;
-            if (!n_value)
+            bool isButtonListVisible = ((NanoleafViewModel)this.DataContext).NanoleafModel.IsButtonListVisible;
+            if (!isButtonListVisible)
             {
                 ((NanoleafViewModel)this.DataContext).NanoleafModel.IsButtonListVisible = true;
                 UtilityFunctions.ShowHideButtonMapping(this.pnlButtonListing, true, ((NanoleafViewModel)this.DataContext).NanoleafModel.IsButtonListVisible, ((NanoleafViewModel)this.DataContext).NanoleafModel.IsButtonActionVisible, null, 227);

@@ -216,8 +216,8 @@ namespace Ixtelin.Synapse3.NanoleafUI
                 // logged and does not stop setup.
                 objNanoLeafVM.NanoleafModel.PropertyChanged += GetNanoLeaf_PropertyChanged;
                 System.Windows.Application rzApp = Application.Current;
-                Grid get_bottomProductCover = UtilityFunctions.FindElementByName<Grid>(rzApp.MainWindow, "bottomProductCover");
-                get_bottomProductCover.Margin = new Thickness(0, 0, 0, 0);
+                Grid bottomProductCover = UtilityFunctions.FindElementByName<Grid>(rzApp.MainWindow, "bottomProductCover");
+                bottomProductCover.Margin = new Thickness(0, 0, 0, 0);
             }
             catch (Exception ex1)
             {
@@ -314,11 +314,11 @@ namespace Ixtelin.Synapse3.NanoleafUI
             LoadButtonGroups();            
             objNanoLeafVM.NanoleafModel.PropertyChanged += GetNanoLeaf_PropertyChanged;
 
-            var g_Worker = new System.ComponentModel.BackgroundWorker();
+            var worker = new System.ComponentModel.BackgroundWorker();
 
-            g_Worker.DoWork += Worker_LoadMacroData;
-            g_Worker.RunWorkerCompleted += Worker_MacroDataLoaded;
-            g_Worker.RunWorkerAsync();
+            worker.DoWork += Worker_LoadMacroData;
+            worker.RunWorkerCompleted += Worker_MacroDataLoaded;
+            worker.RunWorkerAsync();
         }
 
         private void Worker_MacroDataLoaded(object sender, RunWorkerCompletedEventArgs e)

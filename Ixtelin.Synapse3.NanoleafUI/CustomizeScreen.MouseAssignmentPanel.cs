@@ -34,7 +34,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
         private string CatalogFunctionToolTip = string.Empty;
         private string MouseResolution = string.Empty;
         private string _DPStageCurrent = string.Empty;
-        private string functionKay = string.Empty;
+        private string functionKey = string.Empty;
 
         /// <summary>
         /// Triggers when a turbo mode assignment is made
@@ -347,10 +347,10 @@ namespace Ixtelin.Synapse3.NanoleafUI
             Button selectedButton = null;
             if (selectedSubFunction != null)
             {
-                // functionKay is a field; setting it here changes shared state even when the
+                // functionKey is a field; setting it here changes shared state even when the
                 // method returns early below.
-                functionKay = selectedSubFunction.FunctionKey;
-                if (functionKay == VirtualKey.MOUSE_WHEEL_UP_KEY || functionKay == VirtualKey.MOUSE_WHEEL_DOWN_KEY)
+                functionKey = selectedSubFunction.FunctionKey;
+                if (functionKey == VirtualKey.MOUSE_WHEEL_UP_KEY || functionKey == VirtualKey.MOUSE_WHEEL_DOWN_KEY)
                 {
                     // Wheel buttons live in the scroll-wheel control and are found by item name;
                     // others come from the list's generated containers. The cast throws if the

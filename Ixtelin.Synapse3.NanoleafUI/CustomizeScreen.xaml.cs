@@ -362,9 +362,9 @@ namespace Ixtelin.Synapse3.NanoleafUI
         /// </summary>
         private TextBlock GetKeyCodeControl()
         {
-            var contenPresenter =
+            var contentPresenter =
                 UtilityFunctions.FindVisualChild<ContentPresenter>(ButtonAssignmentContent);
-            var keyboardFunction = (Ixtelin.Synapse3.ButtonAssignment.KeyboardFunction) contenPresenter.Content;
+            var keyboardFunction = (Ixtelin.Synapse3.ButtonAssignment.KeyboardFunction) contentPresenter.Content;
             var txtKeyCode = (TextBlock)((StackPanel)keyboardFunction.Content).FindName("txtKeyCode");
             return txtKeyCode;
         }

@@ -85,9 +85,9 @@ namespace Ixtelin.Synapse3.NanoleafUI
             BrightnessControl?.OnLoad();
         }
 
-        private void DetectionViewModel_OnNanoleafStatusChanged(NanoleafStatus obj)
+        private void DetectionViewModel_OnNanoleafStatusChanged(NanoleafStatus status)
         {
-            if (obj == NanoleafStatus.Connected)
+            if (status == NanoleafStatus.Connected)
             {
                 // The status event may come off the UI thread, so the customize screen is reset
                 // and reloaded on the dispatcher; any open remap window and action panel are
