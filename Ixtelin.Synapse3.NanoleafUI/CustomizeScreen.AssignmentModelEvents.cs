@@ -93,7 +93,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
                 // The on-board memory warning depends on the current device, not on the sender,
                 // and is shown only while an option is selected.
-                var deviceInstance = DeviceHelper.GetDeviceInstance((Device)ApplicationSetting.GetApplicationSettingInstance().CurrentDevice);
+                var deviceInstance = DeviceHelper.GetDeviceInstance(ApplicationSetting.GetApplicationSettingInstance().CurrentDevice);
                 if (deviceInstance.IsOBMSupported)
                     InvalidOBMFunctionMsg.Visibility = Visibility.Visible;
             }

@@ -752,7 +752,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
             // below look up the HyperShift-layer entries in that reloaded list.
             mappings.MappingList.Add(objMapping);
             objMappingClient.Set(mappings);
-            objKeyMappingList = objMappingClient.GetByDeviceHandle(((Device)ApplicationSetting.GetApplicationSettingInstance().CurrentDevice).Handle);
+            objKeyMappingList = objMappingClient.GetByDeviceHandle(ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Handle);
 
             // In single mode, a button that used to be HyperShift has its HyperShift-layer mapping
             // reset. Its KeyGroup is taken from the matching default mapping, and it is marked
@@ -809,7 +809,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                     // The whole reloaded list is sent back, not just one mapping, then reloaded
                     // again so the next block sees the result.
                     objMappingClient.Set(objKeyMappingList);
-                    objKeyMappingList = objMappingClient.GetByDeviceHandle(((Device)ApplicationSetting.GetApplicationSettingInstance().CurrentDevice).Handle);
+                    objKeyMappingList = objMappingClient.GetByDeviceHandle(ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Handle);
                 }
             }
 
@@ -839,7 +839,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                     {
                         objMapping.IsHyperShift = true;
                         objMappingClient.Set(mappings);
-                        objKeyMappingList = objMappingClient.GetByDeviceHandle(((Device)ApplicationSetting.GetApplicationSettingInstance().CurrentDevice).Handle);
+                        objKeyMappingList = objMappingClient.GetByDeviceHandle(ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Handle);
                     }
                     else
                     {
@@ -848,7 +848,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                         objMappinglocal.FirstOrDefault().IsDefault = false;
                         objMappinglocal.FirstOrDefault().MappingGroup = MappingGroup.HyperShift;
                         objMappingClient.Set(objKeyMappingList);
-                        objKeyMappingList = objMappingClient.GetByDeviceHandle(((Device)ApplicationSetting.GetApplicationSettingInstance().CurrentDevice).Handle);
+                        objKeyMappingList = objMappingClient.GetByDeviceHandle(ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Handle);
                     }
                 }                
             }

@@ -403,7 +403,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                     objButtonModel.IsFocused = true;
                     this.lastSelectedButtonModel = objButtonModel;
 
-                    ((ICustomizeView)this.NanoLeafCustomizeViewControl).AssignmentBinding();
+                    this.NanoLeafCustomizeViewControl.AssignmentBinding();
                     ((NanoleafViewModel)this.DataContext).NanoleafModel.SelectedProfile.IsTopViewActive = true;
                     this.ButtonAssignmentFunctions.ItemsSource = objButtonModel.FunctionList;
                     string functionName = "";

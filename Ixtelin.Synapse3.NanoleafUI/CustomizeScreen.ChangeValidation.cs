@@ -125,12 +125,11 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
         /// <summary>
         /// The button argument is not read. The refresh goes entirely through the view's
-        /// ICustomizeView implementation. The cast throws InvalidCastException if the assigned
-        /// control does not implement that interface.
+        /// ICustomizeView implementation.
         /// </summary>
         private void UpdateAssignmentBinding(ButtonModel objButtonModel)
         {
-            ((ICustomizeView)NanoLeafCustomizeViewControl).AssignmentBinding();
+            NanoLeafCustomizeViewControl.AssignmentBinding();
         }
     }
 }

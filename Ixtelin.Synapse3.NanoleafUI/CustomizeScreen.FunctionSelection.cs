@@ -34,7 +34,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
         {
             try
             {
-                objKeyMappingList = objMappingClient.GetByDeviceHandle(((Device)ApplicationSetting.GetApplicationSettingInstance().CurrentDevice).Handle);
+                objKeyMappingList = objMappingClient.GetByDeviceHandle(ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Handle);
                 if (objNanoLeafVM.NanoleafModel.SelectedProfile.IsDualMode)
                     LoadKeysStatus(true);
                 else

@@ -452,7 +452,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                                     // The NUMERICKEY flag and the device layout both change which
                                     // name is returned for the same scancode.
                                     assignmentValue += _keyLib.GetKeyName(objMapping.KeyGroup.KeyAssignment.Scancode,
-                                                                        ((Modifier)objMapping.KeyGroup.KeyAssignment.Modifier).HasFlag(Modifier.NUMERICKEY),
+                                                                        objMapping.KeyGroup.KeyAssignment.Modifier.HasFlag(Modifier.NUMERICKEY),
                                                                         ApplicationSetting._instance.CurrentDevice.Layout);
                                 }
                                 objButton.FirstOrDefault().AssignmentValue = assignmentValue;

@@ -221,7 +221,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
             }
             catch (Exception ex1)
             {
-                RzLogger.WriteLogs("Device Name: " + ((Device)ApplicationSetting.GetApplicationSettingInstance().CurrentDevice).Name + Environment.NewLine + "Exception: "
+                RzLogger.WriteLogs("Device Name: " + ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Name + Environment.NewLine + "Exception: "
                     + Environment.NewLine + ex1.ToString());
 
             }

@@ -192,7 +192,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
                     virtualKey = (ushort)e.KeyCode;
                     // Converts the virtual key into the modifier flags used by the mapping
                     // library; the same value later picks the modifier's display name.
-                    int val = (int)global::Synapse3.Macros.Common.Utilities.RzKeyConverter.GetRzModifierForMappings((int)e.KeyCode);
+                    int val = global::Synapse3.Macros.Common.Utilities.RzKeyConverter.GetRzModifierForMappings((int)e.KeyCode);
                     modifier = (Contract.MappingsLib.Modifier)val;
                     // Extended keys (right-hand Ctrl/Alt, arrows, keypad Enter and the like) carry
                     // the Extended flag so the key-name lookup below can tell them apart from
