@@ -18,8 +18,6 @@ namespace Ixtelin.Synapse3.NanoleafUI
 
     #endregion
 
-    #region Competent Reference
-
     using System.Windows.Media.Animation;
 
     using Ixtelin.Synapse3.ButtonAssignmentFunctionHelper;
@@ -29,8 +27,6 @@ namespace Ixtelin.Synapse3.NanoleafUI
     using Ixtelin.Synapse3.NanoLeafCustomizeView;
     using Ixtelin.Synapse3.NanoleafViewModel;
     using Ixtelin.Synapse3.SwitchProfile;
-
-    #endregion
 
     /// <summary>
     ///     Interaction logic for CustomizeScreen.xaml.
