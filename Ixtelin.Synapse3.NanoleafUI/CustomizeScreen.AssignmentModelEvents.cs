@@ -34,9 +34,9 @@ namespace Ixtelin.Synapse3.NanoleafUI
             }
             else if (e.PropertyName == "SelectedOption" || e.PropertyName == "SelectedProfileAction")
             {
-                // An action value of -1 means no action is chosen, so both buttons are turned off
+                // An action of NotMapped means no action is chosen, so both buttons are turned off
                 // again.
-                if (((int)(sender as InterdeviceModel).SelectedProfileAction) != -1)
+                if ((sender as InterdeviceModel).SelectedProfileAction != InterDevice_ProfileNavigationAssignment.NotMapped)
                     EnableCancelSaveButton();
                 else
                     DisableCancelSaveButton();
@@ -136,7 +136,7 @@ namespace Ixtelin.Synapse3.NanoleafUI
             }
             else if (e.PropertyName == "SelectedProfileAction")
             {
-                if (((int)(sender as SwitchProfileModel).SelectedProfileAction) != -1)
+                if ((sender as SwitchProfileModel).SelectedProfileAction != InterDevice_ProfileNavigationAssignment.NotMapped)
                     EnableCancelSaveButton();
                 else
                     DisableCancelSaveButton();
