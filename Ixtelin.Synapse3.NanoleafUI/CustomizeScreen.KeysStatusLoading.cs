@@ -819,14 +819,14 @@ namespace Ixtelin.Synapse3.NanoleafUI
                         ButtonAssignmentFunctions.ItemsSource = objButtonModel.FunctionList;
                         // The function selected on the earlier button is copied by FunctionKey.
                         // This replaces the selection that the mapping loop made for that button.
-                        var selectedassignmentfuntctions = lastSelectedButtonModel.FunctionList.FirstOrDefault(x => x.IsSelected == true);
-                        if (selectedassignmentfuntctions != null)
+                        var selectedAssignmentFunction = lastSelectedButtonModel.FunctionList.FirstOrDefault(x => x.IsSelected == true);
+                        if (selectedAssignmentFunction != null)
                         {
                             // If the earlier button had no selected function, the new button keeps
                             // the selection set by the mappings above.
                             foreach (var item in objButtonModel.FunctionList)
                             {
-                                item.IsSelected = (item.FunctionKey == selectedassignmentfuntctions.FunctionKey);
+                                item.IsSelected = (item.FunctionKey == selectedAssignmentFunction.FunctionKey);
                             }
                         }
                     }
